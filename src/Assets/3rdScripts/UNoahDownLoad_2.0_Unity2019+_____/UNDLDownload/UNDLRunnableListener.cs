@@ -1,0 +1,5 @@
+public interface UNDLRunnableListener
+{
+
+    void downloadRtn(int tag, UNDLRunnable runnable);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlayDevMp4View : MonoBehaviour {
+
+	public PlayDevMp4View(){
+	}
+}
