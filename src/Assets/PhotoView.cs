@@ -56,7 +56,7 @@ public class ShowPhotosView : MonoBehaviour {
 
         if (!Application.isMobilePlatform) {
 			for (int i = 0; i < mShowModeDropdown.options.Count; i++) {
-				if (int.Parse(mShowModeDropdown.options[i].text) == (int)ThreeDView.ShowModeType.CAMDEV) {
+				if (int.Parse(mShowModeDropdown.options[i].text) == (int)ThreeDView.ShowModeType.SMT_VR) {
 					mShowModeDropdown.options.RemoveAt (i);
 					break;
 				}
@@ -205,15 +205,15 @@ public class ShowPhotosView : MonoBehaviour {
 	public void OnShowModeChange(int v)
 	{
 		mSaveTexButtonObj.SetActive (true);
-		if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.CANCEL)
+		if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.SMT_NONE)
 		{
 			SetShowModeDropdownValue (UIController.GetInstance ().mThreeDView.mShowModeType);
 			UIController.GetInstance ().mThreeDView.SetGravityAndCamDirToggle (mGravityToggle, mCamDevDirToggle);
 		} else {
-			if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.TIMEWARP) {
+			if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.SMT_SPHERE_IN) {
 				mSaveTexButtonObj.SetActive (false);
 			}
-			if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.CAMDEV) {
+			if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.SMT_VR) {
 				mSaveTexButtonObj.SetActive (false);
 				mUIObj.SetActive (false);
 			}

@@ -42,7 +42,7 @@ public class FileItem : ListItem
         if (mData != null) {
             mTitle.text = mData.getName();
             mDesc.text = CCGlobal.getFileSizeInByte2M(mData.getSize());
-            mVideoTag.SetActive(mData.getType() != X1File.FT_PICTURE);
+            mVideoTag.SetActive(mData.getType() != X1File.TYPE_PHOTO);
             mSelectToggle.gameObject.SetActive(mParent.isEditMode);
             if (mParent.isEditMode) {
                 mSelectToggle.isOn = mData.getEditing();
@@ -77,7 +77,7 @@ public class FileItem : ListItem
                 imgPath = photoTempName;
             }
 
-            if (!string.IsNullOrEmpty(imgPath) && mData.getType() == X1File.FT_PICTURE) {
+            if (!string.IsNullOrEmpty(imgPath) && mData.getType() == X1File.TYPE_PHOTO) {
                 if (File.Exists(imgPath))
                 {
                     // Main Image
@@ -86,7 +86,7 @@ public class FileItem : ListItem
             }
 
             //Video thumb image
-            if (!string.IsNullOrEmpty(imgPath) && mData.getType() == X1File.FT_VIDEO) {
+            if (!string.IsNullOrEmpty(imgPath) && mData.getType() == X1File.TYPE_VIDEO) {
                 imgPath = mData.getThumbLocal();
                 if (File.Exists(imgPath)) {
                     mImage.texture = GetTextureFormName(imgPath);

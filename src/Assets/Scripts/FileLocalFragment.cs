@@ -72,10 +72,10 @@ public class FileLocalFragment : FileFragmentBase {
                         x1File.setSize(f[i].Length);
                         x1File.setEditing(false);
                         
-                        if (x1File.getType() == X1File.FT_VIDEO) {
+                        if (x1File.getType() == X1File.TYPE_VIDEO) {
                             x1File.setThumbLocal(CCGlobal.THUMB_DIR + Path.DirectorySeparatorChar + CCGlobal.getFileNameNoEx(x1File.getName()) + ".bmp");
                             videoFiles.Add(x1File);
-                        } else if (x1File.getType() == X1File.FT_PICTURE) {
+                        } else if (x1File.getType() == X1File.TYPE_PHOTO) {
                             photoFiles.Add(x1File);
                         }
                         countAllFiles++;
@@ -229,7 +229,7 @@ public class FileLocalFragment : FileFragmentBase {
         int mCurrentIndex = 0;
 
         bool isPhoto = false;
-        if (openFile.getType() == X1File.FT_PICTURE)
+        if (openFile.getType() == X1File.TYPE_PHOTO)
         {
             isPhoto = true;
             p = photoFiles;
@@ -265,7 +265,7 @@ public class FileLocalFragment : FileFragmentBase {
         if (null == paths || paths.Length <= 0) {
             return;
         }
-        UIController.GetInstance().OpenShowPhotoView(isPhoto ? ThreeDView.ThreeDType.TYPE_PHOTO_PHONE : ThreeDView.ThreeDType.TYPE_VIDEO_PHONE, names, paths, mCurrentIndex);
+        UIController.GetInstance().OpenShowPhotoView(isPhoto ? ThreeDView.ThreeDType.TDT_SHOW_PHOTO : ThreeDView.ThreeDType.TDT_SHOW_VIDEO, names, paths, mCurrentIndex);
     }
 
     public void OpenSelectDirectoryDialog()

@@ -822,7 +822,7 @@ public class SettingView : MonoBehaviour
         {
             showConfirmCloseWiFiDialog();
         }
-        else if (groupPosition == 2 && childPosition == 9)//设备水印
+        else if (groupPosition == 2 && childPosition == 8)//设备水印
         {
             cmdTag = IOTYPE.NAT_CMD_SET_WATERMARK;
             CCGlobal.device.setWatermark(newValue);

@@ -347,7 +347,7 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 
 	void getBaseUrl ()
 	{
-        baseUrl = "http://192.168.100.1:80";
+        baseUrl = Setting.GetString("base_url", "http://192.168.100.1:80");
 		refreshListUrl ();
 		if (isLoadingLatestFile) {
 			Invoke ("handleLatestFile", 1.5f);
@@ -523,7 +523,7 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 			long file_size = openFileSize / 1024 / 1024;
 			Debug.Log ("file_size = " + file_size + " left-size = " + left_sd / 1024 / 1024 + "   cha = " + (left_sd / 1024 / 1024 - file_size));
 		}
-		UIController.GetInstance ().OpenShowPhotoView (isByte ? ThreeDView.ThreeDType.Photo : ThreeDView.ThreeDType.Video, fileNames, filePaths, openIndex);
+		UIController.GetInstance ().OpenShowPhotoView (isByte ? ThreeDView.ThreeDType.TDT_SHOW_PHOTO : ThreeDView.ThreeDType.TDT_SHOW_VIDEO, fileNames, filePaths, openIndex);
 	}
 
 	//检查文件状态

@@ -127,7 +127,7 @@ public class UNIOCtrlDefs
             this.language = Packet.byteArrayToShort_Little(result, offset += 4);
             this.watermark = Packet.byteArrayToShort_Little(result, offset += 4);
             this.dev_type = Packet.byteArrayToShort_Little(result, offset += 4);
-            Array.Copy(result, offset, this.firmware_version, 0, this.firmware_version.Length);
+            Array.Copy(result, offset += 4, this.firmware_version, 0, this.firmware_version.Length);
         }
         public string toString()
         {

@@ -3,6 +3,8 @@ using UnityEngine;
 public class IjkMediaPlayerCtrl : MonoBehaviour , IMediaPlayerCtrlBase
 {
 	static IjkMediaPlayer mMediaPlayer;
+	// held so that the native player's callback is not collected
+	static IjkMediaPlayer.MessageCallback mNativeMessage = NativeMessage;
 
 	string mUri;
 
@@ -32,7 +34,7 @@ public class IjkMediaPlayerCtrl : MonoBehaviour , IMediaPlayerCtrlBase
 	public void Init()
 	{
 		Debug.Log("Unity_Player_Init()");
-		IjkMediaPlayer.Unity_Player_Init(NativeMessage);
+		IjkMediaPlayer.Unity_Player_Init(mNativeMessage);
 	}
 
 	// for Unity scripting

@@ -176,7 +176,7 @@ public class UNDLTool : MonoBehaviour, UNDLRunnableListener
     {
         public WebRequest Create(Uri uri)
         {
-            return new HttpWebRequest(uri);
+            return WebRequest.CreateHttp(uri);
         }
     }
 }
