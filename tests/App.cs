@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -46,6 +47,7 @@ public sealed class App : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataDir);
         EngineHost.Reset();
         ResetStatics(typeof(UIController).Assembly);
+        Console.SetError(errors);
         if (start)
         {
             Scene.Build();
@@ -86,6 +88,64 @@ public sealed class App : IDisposable
         }
     }
 
+    /// <summary>What the app logged as errors since its start (Debug.LogError, LogException).</summary>
+    public string Errors { get { return errors.ToString(); } }
+    private readonly StringWriter errors = new StringWriter();
+    private readonly TextWriter stderr = Console.Error;
+
+    /// <summary>Runs one user command of the example (see Commands) and fails if its object or method isn't there.</summary>
+    public static string Do(string command)
+    {
+        string printed = Commands.Run(command);
+        Assert.False(printed.StartsWith("no ") || printed.StartsWith("not active") || printed.StartsWith("bad "), command + ": " + printed);
+        return printed;
+    }
+
+    /// <summary>The text of the last toast.</summary>
+    public static string Toast()
+    {
+        return Scene.Get<Text>("Canvas/Toast/Bottom").text;
+    }
+
+    /// <summary>The mid dialog's title while it is shown, else null.</summary>
+    public static string Dialog()
+    {
+        GameObject d = Scene.Find("Canvas/MidDialog");
+        return d.activeInHierarchy ? Scene.Get<Text>("Canvas/MidDialog/Title").text : null;
+    }
+
+    /// <summary>Connects to the camera as a user does, until the camera's config and card have been answered.</summary>
+    public void Connect()
+    {
+        Do("Canvas/ConnectView/Connect click");
+        Assert.True(RunUntil(() => CCGlobal.device != null && !string.IsNullOrEmpty(CCGlobal.device.getFirmware_version())), "no connection");
+        Step(10);
+    }
+
+    /// <summary>
+    /// What the camera holds now: its answer to NAT_CMD_GET_CONFIG, read from the camera's queue directly
+    /// (between frames, so that the app doesn't take it).
+    /// </summary>
+    public UNIOCtrlDefs.AW_cdr_net_config CameraConfig()
+    {
+        Step(10);
+        UNJni.UnitySendIOCtrl(CCGlobal.device.getSid(), (int)IOTYPE.NAT_CMD_GET_CONFIG, new byte[4], 4);
+        int sid = 0, uidLen = 0, type = 0, len = 0;
+        IntPtr uid = IntPtr.Zero, data = IntPtr.Zero;
+        DateTime end = DateTime.Now.AddSeconds(5);
+        while (DateTime.Now < end)
+        {
+            if (UNJni.UnityGetMessage(ref sid, ref uid, ref uidLen, ref type, ref data, ref len) && type == (int)IOTYPE.NAT_CMD_GET_CONFIG_RESP)
+            {
+                byte[] bytes = new byte[len];
+                Marshal.Copy(data, bytes, 0, len);
+                return new UNIOCtrlDefs.AW_cdr_net_config(bytes);
+            }
+            Thread.Sleep(5);
+        }
+        throw new TimeoutException("the camera did not answer NAT_CMD_GET_CONFIG");
+    }
+
     public void Step(int frames = 1)
     {
         for (int i = 0; i < frames; i++) EngineHost.Step(FrameTime);
@@ -114,6 +174,7 @@ public sealed class App : IDisposable
     {
         if (!EngineHost.QuitRequested) UNJni.UnityDeInitNetClient();
         EngineHost.Reset();
+        Console.SetError(stderr);
         SetCameraEnv("X1_WLAN_SSID", null);
         SetCameraEnv("X1_SELECT_DIR", null);
     }
