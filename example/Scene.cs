@@ -156,7 +156,7 @@ public static class Scene
         v.video_record_counter_tips_bg = Img(preview, "RecordTime", false).gameObject;
         v.tv_video_counter = Label(v.video_record_counter_tips_bg.transform, "Text", "00:00");
         v.video_por_middle_tips = Label(portrait.transform, "Tips");
-        pp.mToggleGroup = ModeToggles(portrait.transform, pp.OnShowModeChange);
+        pp.mToggleGroup = ModeToggles(portrait.transform, pp);
         pp.mGravityToggle = GravityToggle(portrait.transform);
         pp.mCamDevDirToggle = CamDirToggle(portrait.transform);
         Btn(portrait.transform, "Info", pp.OnClickInfoButton);
@@ -188,7 +188,7 @@ public static class Scene
         Btn(lb, "Options", v.OnClickVideoLanOptSettingButton);
         Btn(lb, "Info", lp.OnClickInfoButton);
         lp.mBackButtonObj = Btn(lb, "Back", lp.OnClickBack, true).gameObject;
-        lp.mToggleGroup = ModeToggles(lb, lp.OnShowModeChange);
+        lp.mToggleGroup = ModeToggles(lb, lp);
         lp.mGravityToggle = GravityToggle(lb);
         lp.mCamDevDirToggle = CamDirToggle(lb);
         var switches = Obj(lb, "Switch").transform;
@@ -259,16 +259,14 @@ public static class Scene
         return f;
     }
 
-    // One toggle per show mode 1..9 (child index = mode - 1), turned on = handler(mode).
-    static ToggleGroup ModeToggles(Transform parent, UnityAction<int> handler)
+    // One toggle per show mode 1..9 (child index = mode - 1); a user's click that turns it on calls the panel's
+    // OnShowModeChange(mode) (the panels' own SetToggleOn changes call nothing).
+    static ToggleGroup ModeToggles(Transform parent, MonoBehaviour panel)
     {
         var g = Obj(parent, "Modes");
         var group = g.AddComponent<ToggleGroup>();
         for (var m = ThreeDView.ShowModeType.SMT_FISHEYE; m < ThreeDView.ShowModeType.SMT_MAX; m++)
-        {
-            int mode = (int)m;
-            Tog(g.transform, ModeName(m), group).onValueChanged.AddListener(on => { if (on) handler(mode); });
-        }
+            OnClick(Tog(g.transform, ModeName(m), group), panel, "OnShowModeChange", false, (int)m);
         return group;
     }
 
@@ -649,12 +647,13 @@ public static class Scene
 
     // A click handler wired in the editor (an EventTrigger on the toggle): the user's click calls method on target
     // when it turns the toggle on (or either way, onOff). Changes that the scripts make call nothing.
-    static void OnClick(Toggle t, MonoBehaviour target, string method, bool onOff = false)
+    static void OnClick(Toggle t, MonoBehaviour target, string method, bool onOff = false, object arg = null)
     {
         var c = t.gameObject.AddComponent<ClickTrigger>();
         c.Target = target;
         c.Method = method;
         c.OnOff = onOff;
+        c.Arg = arg;
     }
 }
 
@@ -664,9 +663,11 @@ public class ClickTrigger : MonoBehaviour
     public MonoBehaviour Target;
     public string Method;
     public bool OnOff;
+    public object Arg; // the handler's argument set in the editor, if it has one
 
     public void Clicked(bool isOn)
     {
-        if (isOn || OnOff) Target.GetType().GetMethod(Method, System.Type.EmptyTypes).Invoke(Target, null);
+        if (isOn || OnOff) Target.GetType().GetMethod(Method, Arg == null ? System.Type.EmptyTypes : new[] { Arg.GetType() })
+            .Invoke(Target, Arg == null ? null : new[] { Arg });
     }
 }

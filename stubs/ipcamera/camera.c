@@ -675,14 +675,32 @@ int UnityDisConnectDevice(int sid)
     return 0;
 }
 
+/* The last command of an open session (its type and data), kept for the tests: what the camera was sent. */
+static struct { int type, size; unsigned char data[256]; } last_cmd;
+
 int UnitySendIOCtrl(int sid, int type, const unsigned char *data, int size)
 {
     int ok;
     lock_cam();
     ok = sid > 0 && sid == cam.sid;
-    if (ok) handle_ioctrl(type, data, size);
+    if (ok) {
+        last_cmd.type = type;
+        last_cmd.size = data && size > 0 ? (size < 256 ? size : 256) : 0;
+        if (last_cmd.size) memcpy(last_cmd.data, data, last_cmd.size);
+        handle_ioctrl(type, data, size);
+    }
     unlock_cam();
     return ok ? 0 : -1;
+}
+
+/* Not in the library (the tests read it): the last command's type, its data copied into `data` (at most `cap` bytes). */
+int ipc_last_command(unsigned char *data, int cap)
+{
+    lock_cam();
+    int type = last_cmd.type, n = last_cmd.size < cap ? last_cmd.size : cap;
+    if (data && n > 0) memcpy(data, last_cmd.data, n);
+    unlock_cam();
+    return type;
 }
 
 int *UnityGetVideoStreamState(void) { return &stream_state; }

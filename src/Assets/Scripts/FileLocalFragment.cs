@@ -57,6 +57,7 @@ public class FileLocalFragment : FileFragmentBase {
         if (d.Exists) {
             List<FileInfo> f = new List<FileInfo>(d.GetFiles("*.mp4"));
             f.AddRange(d.GetFiles("*.jpg"));
+            f.AddRange(d.GetFiles("*" + CCGlobal.DL_TMP_TAG)); // the downloads' leftovers (found by "*.mp4" on Windows only)
 
             if (f.Count > 0) {
                 f.Sort((FileInfo x, FileInfo y) => { return x.Name.CompareTo(y.Name); });

@@ -125,9 +125,7 @@ public class UNDLRunnable
 
     private void DownloadFileCompletedCallback(object sender, AsyncCompletedEventArgs e)
     {
-        mClient.Dispose();
-        mClient = null;
-        if(e.Error!=null)
+        if(e.Error!=null && !e.Cancelled) // .NET's WebClient reports a cancel with an error too
         {
             dlError = e.Error.ToString();
             mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
@@ -140,6 +138,8 @@ public class UNDLRunnable
         {
             mMessage=UNDLTool.TAG_DOWNLOAD_SUCCESS;
         }
+        mClient.Dispose(); // after the outcome: run() takes mClient == null as the end
+        mClient = null;
     }
 
     private void DownloadProgressChangedCallback(object sender, DownloadProgressChangedEventArgs e)
