@@ -45,6 +45,11 @@ public class EditorDialog : MonoBehaviour {
 
 	public void setTapBottomTips(int count, bool isAllChoose){
 		setTapBottomTips (count);
+		setAllChoose (isAllChoose);
+	}
+
+	//全选后选择按钮变为"全不选"
+	private void setAllChoose(bool isAllChoose){
 		mIsAllChoose = isAllChoose;
 		setTapChooseText (StringRes.GetStringByName (isAllChoose ? "main_choose_none" : "main_choose_all"));
 	}
@@ -69,8 +74,7 @@ public class EditorDialog : MonoBehaviour {
 
 	public void OnClickChoose(){
 		ClickType ct = mIsAllChoose ? ClickType.CT_SELECT_NONE : ClickType.CT_SELECT_ALL;
-		mIsAllChoose = !mIsAllChoose;
-		setTapChooseText (StringRes.GetStringByName (mIsAllChoose ? "main_choose_none" : "main_choose_all"));
+		setAllChoose (!mIsAllChoose);
 		if (mCallback != null) {
 			mCallback (ct);
 		}
