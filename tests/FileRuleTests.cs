@@ -106,7 +106,7 @@ public class FileRuleTests
         public void downloadSuccessRtn(string fileName) { Events.Add("success " + fileName); }
         public void downloadFailRtn(string fileName, string error) { Events.Add("fail " + fileName); }
         public void downloadCancelRtn(string fileName) { Events.Add("cancel " + fileName); }
-        public void downloadProgressRtn(string fileName, float progress) { }
+        public void downloadProgressRtn(string fileName, float progress) { if (!Events.Contains("progress " + fileName)) Events.Add("progress " + fileName); }
         public void downloadStartRtn(string fileName) { Events.Add("start " + fileName); }
         public void downloadallSuccess(string fileName) { Events.Add("all " + fileName); }
     }
@@ -137,16 +137,15 @@ public class FileRuleTests
             Assert.Equal(2, Directory.GetFiles(dir).Length);
 
             log.Events.Clear();
-            using (Media.HoldCameraServer())
-            {
-                tool.downloadFile(Dl("C.jpg"));
-                tool.downloadFile(Dl("D.jpg"));
-                app.Step(2);
-                tool.CancelDownload();
-                Assert.True(app.RunUntil(() => log.Events.Count == 2));
-            }
-            app.Wait(1);
-            Assert.Equal(new[] { "start C.jpg", "cancel C.jpg" }, log.Events);
+            using (var big = File.Create(Path.Combine(App.PhotoDir, "C.jpg"))) big.SetLength(16L << 30); // sparse
+            UNDLFile c = Dl("C.jpg");
+            tool.downloadFile(c);
+            Assert.True(app.RunUntil(() => log.Events.Contains("progress C.jpg")), string.Join(", ", log.Events));
+            tool.CancelDownload();
+            tool.downloadFile(Dl("A.jpg"));
+            Assert.True(app.RunUntil(() => log.Events.Contains("success A.jpg"), 3), string.Join(", ", log.Events));
+            Assert.True(c.getProgress() < 1, "progress at the cancel " + c.getProgress());
+            Assert.Equal(new[] { "start C.jpg", "progress C.jpg", "cancel C.jpg", "start A.jpg", "all A.jpg", "success A.jpg" }, log.Events);
             Assert.Equal(2, Directory.GetFiles(dir).Length);
         }
     }

@@ -14,7 +14,17 @@ public class UNDLRunnable
     private float dlProgress;
 
     private UNDLRunnableListener runnableListener;
-    private static WebClient mClient;
+    private static DLClient mClient;
+
+    // keeps the response: .NET's CancelAsync stops a transfer only after its whole body, closing the response stops it at once
+    private class DLClient : WebClient
+    {
+        public WebResponse response;
+        protected override WebResponse GetWebResponse(WebRequest request, IAsyncResult result)
+        {
+            return response = base.GetWebResponse(request, result);
+        }
+    }
 
     int mMessage;
     public UNDLRunnable(UNDLFile file, UNDLRunnableListener listener)
@@ -32,6 +42,9 @@ public class UNDLRunnable
         Debug.Log("cancelDownload() name = " + dlFile.getName());
         if (mClient != null)
             mClient.CancelAsync();
+        DLClient client = mClient;
+        if (client != null && client.response != null)
+            client.response.Close();
     }
 
     public IEnumerator run()
@@ -89,7 +102,7 @@ public class UNDLRunnable
         if(mClient!=null)
             mClient.Dispose();
 
-        mClient = new WebClient();
+        mClient = new DLClient();
         mClient.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompletedCallback);
         mClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgressChangedCallback);
         string fileName = dlFile.getPath() + Path.DirectorySeparatorChar + dlFile.getName();
