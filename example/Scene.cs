@@ -400,6 +400,8 @@ public static class Scene
         v.mImageView = image.AddComponent<ImageView>();
         v.mImageView.mWaitingObj = Img(image.transform, "Waiting").gameObject;
         v.mImageView.mWaitingText = Label(v.mImageView.mWaitingObj.transform, "Text");
+        Btn(image.transform, "Prev", v.OpenLastPhoto); // the photo panel's buttons: hidden with it for a video
+        Btn(image.transform, "Next", v.OpenNextPhoto);
 
         var video = Obj(g.transform, "VideoView", false);
         var vv = video.AddComponent<VideoView>();
@@ -422,8 +424,6 @@ public static class Scene
         v.mTitle = Label(ui.transform, "Title");
         v.mIndexText = Label(ui.transform, "Index");
         Btn(ui.transform, "Back", v.OnClickBack);
-        Btn(ui.transform, "Prev", v.OpenLastPhoto);
-        Btn(ui.transform, "Next", v.OpenNextPhoto);
         var save = Btn(ui.transform, "Save", v.OnClickSaveButton);
         v.mSaveTexButtonObj = save.gameObject;
         v.mSaveButtonImage = save.image;

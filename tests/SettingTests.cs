@@ -61,8 +61,8 @@ public class SettingTests
             App.Do(Cam.Settings + "27 click");
             DateTime now = DateTime.Now;
             Assert.Equal(IOTYPE.NAT_CMD_SET_TIME, Cam.LastCommand(out byte[] t));
-            // AW_cdr_set_time: sec, min, hour, day, month, year as the app sends them
-            Assert.Equal(new[] { now.Day, now.Month, now.Year }, new[] { BitConverter.ToInt32(t, 12), BitConverter.ToInt32(t, 16), BitConverter.ToInt32(t, 20) });
+            // AW_cdr_set_time: sec, min, hour, day, month, year in struct tm form
+            Assert.Equal(new[] { now.Day, now.Month - 1, now.Year - 1900 }, new[] { BitConverter.ToInt32(t, 12), BitConverter.ToInt32(t, 16), BitConverter.ToInt32(t, 20) });
             Assert.True(app.RunUntil(() => App.Toast() == "Time sync success"));
 
             App.Do(Cam.Settings + "30 click");

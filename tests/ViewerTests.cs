@@ -52,13 +52,13 @@ public class ViewerTests
             Assert.True(app.RunUntil(() => Shown != null && Shown.width == 48));
             Assert.Equal(24, Shown.height);
 
-            App.Do(V + "UI/Next click");
+            App.Do(V + "ImageView/Next click");
             Assert.Equal("c.jpg 3/3", Title);
             Assert.True(app.RunUntil(() => Shown.width == 32));
-            App.Do(V + "UI/Next click");
+            App.Do(V + "ImageView/Next click");
             Assert.Equal("a.jpg 1/3", Title);
             Assert.True(app.RunUntil(() => Shown.width == 64));
-            App.Do(V + "UI/Prev click");
+            App.Do(V + "ImageView/Prev click");
             Assert.Equal("c.jpg 3/3", Title);
             Assert.True(app.RunUntil(() => Shown.width == 32));
 
@@ -90,6 +90,7 @@ public class ViewerTests
             Assert.True(app.RunUntil(() => File.Exists(Path.Combine(CCGlobal.THUMB_DIR, "V.bmp"))));
             App.Do(Media.Row("Camera", 0) + " click");
             Assert.Equal("V.mp4 1/1", Title);
+            Assert.False(Scene.Find(V + "ImageView/Next").activeInHierarchy); // next/previous are for photos
             var end = Scene.Get<Text>(V + "VideoView/EndTime");
             var current = Scene.Get<Text>(V + "VideoView/CurrentTime");
             Assert.True(app.RunUntil(() => end.text == "01:05" && !Scene.Find(V + "VideoView/Waiting").activeSelf));

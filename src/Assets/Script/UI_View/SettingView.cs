@@ -501,8 +501,8 @@ public class SettingView : MonoBehaviour
         int hour = DateTime.Now.Hour;
         int minute = DateTime.Now.Minute;
         int sec = DateTime.Now.Second;
-        int year = DateTime.Now.Year;
-        int month = DateTime.Now.Month;
+        int year = DateTime.Now.Year - 1900;
+        int month = DateTime.Now.Month - 1;
         int day = DateTime.Now.Day;
         byte[] data = UNIOCtrlDefs.AW_cdr_set_time.combindContent(year, month, day, hour, minute, sec);
         IOCtrlMessage cmdMsg = new IOCtrlMessage(CCGlobal.device.getSid(), IOTYPE.NAT_CMD_SET_TIME, data, UNIOCtrlDefs.AW_cdr_set_time.getTotalSize());
