@@ -40,11 +40,13 @@ public class UNDLRunnable
     public void cancelDownload()
     {
         Debug.Log("cancelDownload() name = " + dlFile.getName());
-        if (mClient != null)
-            mClient.CancelAsync();
-        DLClient client = mClient;
-        if (client != null && client.response != null)
-            client.response.Close();
+        DLClient client = mClient; // the completion callback nulls mClient on another thread
+        if (client != null)
+        {
+            client.CancelAsync();
+            if (client.response != null)
+                client.response.Close();
+        }
     }
 
     public IEnumerator run()
