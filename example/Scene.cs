@@ -331,7 +331,7 @@ public static class Scene
         var list = Obj(g.transform, "List");
         f.mFileItemMover = list.AddComponent<FileItemMover>();
         var rows = Obj(list.transform, "Rows");
-        f.mFileItemMover.mAdapterTrans = (RectTransform)rows.transform;
+        f.mFileItemMover.mAdapterTrans = rows.AddComponent<RectTransform>(); // a plain GameObject has a Transform
         for (int i = 0; i < 8; i++) Row(rows.transform, "Row" + i, i);
         return f;
     }

@@ -37,7 +37,7 @@ public class Setting
                 string[] arr = lineArr.Split(new char[]
                 {
                     '='
-                });
+                }, 2);
                 if (arr.Length != 2)
                 {
                     continue;

@@ -126,12 +126,13 @@ public class FileRuleTests
             UNDLFile Dl(string name) => new UNDLFile(name, url + name, dir);
 
             tool.downloadFile(Dl("X.jpg"));
+            tool.downloadFile(new UNDLFile("Y.jpg", "not a url", dir));
             tool.downloadFile(Dl("A.jpg"));
             tool.downloadFile(Dl("A.jpg"));
             tool.downloadFile(Dl("B.jpg"));
             Assert.True(app.RunUntil(() => log.Events.Contains("success B.jpg")), string.Join(", ", log.Events));
             app.Wait(0.5f);
-            Assert.Equal(new[] { "start X.jpg", "fail X.jpg", "start A.jpg", "success A.jpg", "start B.jpg", "all B.jpg", "success B.jpg" }, log.Events);
+            Assert.Equal(new[] { "start X.jpg", "fail X.jpg", "fail Y.jpg", "start A.jpg", "success A.jpg", "start B.jpg", "all B.jpg", "success B.jpg" }, log.Events);
             Assert.Equal(a, File.ReadAllBytes(Path.Combine(dir, "A.jpg")));
             Assert.Equal(b, File.ReadAllBytes(Path.Combine(dir, "B.jpg")));
             Assert.Equal(2, Directory.GetFiles(dir).Length);
@@ -151,26 +152,33 @@ public class FileRuleTests
     }
 
     [Fact]
-    public void AVideoRowShowsItsBmpThumbnailRawOrTheDefaultIcon()
+    public void ARowShowsItsBmpThumbnailOrJpgPhotoOrTheDefaultIcon()
     {
         using (var app = new App())
         {
-            byte[] bmp = Media.Bmp(8, 4);
+            byte[] bmp = Media.Bmp(5, 4); // rows of 15 bytes padded to 16
             foreach (string n in new[] { "v1.mp4", "v2.mp4", "v3.mp4" }) Media.Put(CCGlobal.MEDIA_DIR, n, new byte[10]);
+            Media.Put(CCGlobal.MEDIA_DIR, "p.jpg", Media.Jpeg(8, 8));
             Media.Put(CCGlobal.THUMB_DIR, "v1.bmp", bmp);
             Media.Put(CCGlobal.THUMB_DIR, "v2.bmp", new byte[20]);
             App.Do("Canvas/ConnectView/Offline click");
             app.Step(2);
 
             var thumb = (Texture2D)Scene.Get<RawImage>(Media.Row("Local", 0, "Image")).texture;
-            Assert.Equal(8, thumb.width);
+            Assert.Equal(5, thumb.width);
             Assert.Equal(4, thumb.height);
             Color32[] pixels = thumb.GetPixels32();
-            Assert.Equal(new[] { bmp[54], bmp[55], bmp[56] }, new[] { pixels[0].r, pixels[0].g, pixels[0].b });
-            Assert.Equal(new[] { bmp[54 + 93], bmp[55 + 93], bmp[56 + 93] }, new[] { pixels[31].r, pixels[31].g, pixels[31].b });
+            Assert.Equal(new[] { bmp[56], bmp[55], bmp[54] }, new[] { pixels[0].r, pixels[0].g, pixels[0].b });
+            Assert.Equal(new[] { bmp[116], bmp[115], bmp[114] }, new[] { pixels[19].r, pixels[19].g, pixels[19].b });
             var icon = UIController.GetInstance().mMainView.mGalleryView.default_icon;
             Assert.Same(icon, Scene.Get<RawImage>(Media.Row("Local", 1, "Image")).texture);
             Assert.Same(icon, Scene.Get<RawImage>(Media.Row("Local", 2, "Image")).texture);
+            Assert.Equal(8, Scene.Get<RawImage>(Media.Row("Local", 3, "Image")).texture.width);
+
+            File.Delete(Path.Combine(CCGlobal.MEDIA_DIR, "v1.mp4"));
+            File.Delete(Path.Combine(CCGlobal.MEDIA_DIR, "v2.mp4"));
+            Scene.Get<FileLocalFragment>(Media.Gallery + "Local").refreshValues();
+            Assert.Same(icon, Scene.Get<RawImage>(Media.Row("Local", 0, "Image")).texture); // v3.mp4 in v1's row
         }
     }
 }

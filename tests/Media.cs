@@ -18,10 +18,10 @@ public static class Media
         return t.EncodeToJPG();
     }
 
-    /// <summary>A BMP as the camera makes its thumbnails: 54-byte header, then w*h*3 pixel bytes (pixel i = 3i, 3i+1, 3i+2).</summary>
+    /// <summary>A 24-bit BMP: 54-byte header, then h bottom-up rows of w BGR pixels, each row padded to four bytes.</summary>
     public static byte[] Bmp(int w, int h)
     {
-        var b = new byte[54 + w * h * 3];
+        var b = new byte[54 + ((w * 3 + 3) & ~3) * h];
         b[0] = (byte)'B'; b[1] = (byte)'M';
         BitConverter.GetBytes(b.Length).CopyTo(b, 2);
         BitConverter.GetBytes(54).CopyTo(b, 10);

@@ -10,9 +10,10 @@ public class SettingTests
     [Fact]
     public void TheListShowsTheCamerasValuesAndAChoiceIsSentShownAndAnswered()
     {
-        using (var app = Cam.Start(preset: new[] { (IOTYPE.NAT_CMD_SET_EXPOSURE, 5), (IOTYPE.NAT_CMD_SET_WHITE_BALANCE, 2) }))
+        using (var app = Cam.Start(preset: new[] { (IOTYPE.NAT_CMD_SET_EXPOSURE, 5), (IOTYPE.NAT_CMD_SET_WHITE_BALANCE, 2), (IOTYPE.NAT_CMD_SLOW_RECORD_VEDIO_SIZE, 1) }))
         {
             Cam.OpenSettings(app);
+            Assert.Equal("720P", Cam.Text(Cam.Settings + "04/Desc"));
             Assert.Equal("+2 EV", Cam.Text(Cam.Settings + "20/Desc"));
             Assert.Equal("Cloudy", Cam.Text(Cam.Settings + "21/Desc"));
             Assert.Equal("8GB/8GB", Cam.Text(Cam.Settings + "32/Desc"));
@@ -25,6 +26,14 @@ public class SettingTests
             Assert.Equal("5s", Cam.Text(Cam.Settings + "11/Desc"));
             Assert.True(app.RunUntil(() => App.Toast() == "Set success"));
             Assert.Equal(2, app.CameraConfig().photo_timetakephotos);
+
+            App.Do(Cam.Settings + "04 click");
+            app.Step();
+            Assert.Equal("Time-lapse video size", Cam.Text("Canvas/SettingDialog/Items/Top/Title"));
+            App.Do("Canvas/SettingDialog/Items/#1 click"); // 1080P
+            app.Step();
+            Assert.Equal("1080P", Cam.Text(Cam.Settings + "04/Desc"));
+            Assert.Equal(0, app.CameraConfig().record_slowp);
         }
     }
 
@@ -83,6 +92,8 @@ public class SettingTests
             app.Step(100);
             Assert.Equal("Factory settings restored. Please restart the app.", App.Dialog());
             Assert.Null(CCGlobal.getDeviceFromFileBySSID("X1-DV"));
+            app.Step(400); // past the 15 s of the "Restoring" dialog
+            Assert.Equal("Factory settings restored. Please restart the app.", App.Dialog());
         }
     }
 

@@ -56,7 +56,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// The m last press back button time.
 	/// </summary>
-	private float mLastPressEscapeTime;
+	private float mLastPressEscapeTime = float.MinValue;
 
 	public CanvasScaler mCanvasScaler;
 

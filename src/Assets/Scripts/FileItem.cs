@@ -77,6 +77,7 @@ public class FileItem : ListItem
                 imgPath = photoTempName;
             }
 
+            mImage.texture = null;
             if (!string.IsNullOrEmpty(imgPath) && mData.getType() == X1File.TYPE_PHOTO) {
                 if (File.Exists(imgPath))
                 {
@@ -131,13 +132,17 @@ public class FileItem : ListItem
                 int height = System.BitConverter.ToInt32(header, 22);
                 texture = new Texture2D(width, height, TextureFormat.RGB24, false);
                 try {
-                    texture.LoadRawTextureData(data);
+                    texture.LoadRawTextureData(ThumbDownloader.BmpToRGB24(header, data));
                 } catch (System.Exception e) {
                     Debug.Log(e.ToString());
                 }
 
                 texture.Apply();
             }
+        }
+        else {
+            texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(name));
         }
 
         if (texture) {

@@ -206,6 +206,10 @@ public class SettingView : MonoBehaviour
             //录像_声音
             tempValue = CCGlobal.device.getRecord_sound();
             arrayItemValues[0][3] = tempValue + "";
+
+            //慢动作录像尺寸
+            tempValue = CCGlobal.device.getSlow_record_video_size();
+            arrayItemValues[0][4] = StringRes.GetArrayByName("slow_record_video_sizes")[tempValue];
             
             //拍照_分辨率  
             tempValue = CCGlobal.device.getPhoto_quality();
@@ -498,12 +502,13 @@ public class SettingView : MonoBehaviour
     //将摄像头时间同步为手机端
     private void syncTimetoDev()
     {
-        int hour = DateTime.Now.Hour;
-        int minute = DateTime.Now.Minute;
-        int sec = DateTime.Now.Second;
-        int year = DateTime.Now.Year - 1900;
-        int month = DateTime.Now.Month - 1;
-        int day = DateTime.Now.Day;
+        DateTime now = DateTime.Now;
+        int hour = now.Hour;
+        int minute = now.Minute;
+        int sec = now.Second;
+        int year = now.Year - 1900;
+        int month = now.Month - 1;
+        int day = now.Day;
         byte[] data = UNIOCtrlDefs.AW_cdr_set_time.combindContent(year, month, day, hour, minute, sec);
         IOCtrlMessage cmdMsg = new IOCtrlMessage(CCGlobal.device.getSid(), IOTYPE.NAT_CMD_SET_TIME, data, UNIOCtrlDefs.AW_cdr_set_time.getTotalSize());
         handleSendIOCtrlMsgToDevs(cmdMsg);
@@ -579,7 +584,7 @@ public class SettingView : MonoBehaviour
         }
 
         //慢动作录像尺寸     的tag为NAT_CMD_SLOW_RECORD_VEDIO_SIZE
-        else if (groupid == 0 && childid == 3)
+        else if (groupid == 0 && childid == 4)
         {
             curvalue = CCGlobal.device.getSlow_record_video_size();
             cmdTag = IOTYPE.NAT_CMD_SLOW_RECORD_VEDIO_SIZE;
@@ -719,6 +724,11 @@ public class SettingView : MonoBehaviour
                 CCGlobal.device.setRecord_duration(0);
                 arrayItemValues[0][2] = StringRes.GetArrayByName("record_delay_times")[value];
                  break;
+            //慢动作录像尺寸     的tag为NAT_CMD_SLOW_RECORD_VEDIO_SIZE
+            case IOTYPE.NAT_CMD_SLOW_RECORD_VEDIO_SIZE:
+                CCGlobal.device.setSlow_record_video_size(value);
+                arrayItemValues[0][4] = StringRes.GetArrayByName("slow_record_video_sizes")[value];
+                break;
             //画面_曝光     的tag为NAT_CMD_SET_EXPOSURE
             case IOTYPE.NAT_CMD_SET_EXPOSURE:
                 CCGlobal.device.setExposure(value);
@@ -909,7 +919,7 @@ public class SettingView : MonoBehaviour
                 StartCoroutine(showLoadingCloseWiFiDialog());
             }, delegate()
             {
-                    // Do nothing
+                RefreshList(); // the switch shows the WiFi on again
             });
      }
 

@@ -18,6 +18,7 @@ public class MidConfirmLoadingDialog : MonoBehaviour {
 		mButtonCancel.GetComponentInChildren<Text> ().text = StringRes.GetStringByName ("cancel");
 	}
 	void HideAll(){
+		CancelInvoke (); // a timed Show's close must not close what comes after it
 		mButton.gameObject.SetActive (false);
 		mButtonCancel.gameObject.SetActive (false);
 		mAniImage.SetActive (false);

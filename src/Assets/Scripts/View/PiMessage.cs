@@ -54,6 +54,7 @@ public class PiMessage : MonoBehaviour {
 			AndroidJavaObject statFs = new AndroidJavaObject ("android.os.StatFs", path2);
 			long t = statFs.Call<long> ("getBlockSizeLong");
 			long b = statFs.Call<long> ("getBlockCountLong");
+			jc.Dispose (); path.Dispose (); statFs.Dispose ();
 			return t * b;
 		}
 		return long.MaxValue;
@@ -68,6 +69,7 @@ public class PiMessage : MonoBehaviour {
 			AndroidJavaObject statFs = new AndroidJavaObject ("android.os.StatFs", path2);
 			long t = statFs.Call<long> ("getBlockSizeLong");
 			long b = statFs.Call<long> ("getAvailableBlocksLong");
+			jc.Dispose (); path.Dispose (); statFs.Dispose ();
 			return t * b;
 		}
 		return long.MaxValue;

@@ -604,6 +604,8 @@ public class PreviewView : MonoBehaviour {
             handleSendIOCtrlCmdToDevs(IOTYPE.NAT_CMD_START_NET_RECORD_PREVIEW, 1);
         }
         if (isCountCapture) {
+            isTimeCapture = false;
+            isAutoCapture = true; // refreshTakePhoto's cancel branch
             refreshTakePhoto();
         }
         if (isSlowRecording) {

@@ -110,8 +110,8 @@ public class OptCaptureFragment : MonoBehaviour {
 		mSlider.gameObject.SetActive (true);
 		mImageSliderBack.sprite = Screen.height > Screen.width ? drawable_auto : drawable_auto_lan;
 		mSlider.onValueChanged.SetPersistentListenerState (0, UnityEngine.Events.UnityEventCallState.Off);
-		mSlider.value = CCGlobal.device.getCapture_auto ();
 		mSlider.maxValue = 5;
+		mSlider.value = CCGlobal.device.getCapture_auto ();
 		mSlider.onValueChanged.SetPersistentListenerState (0, UnityEngine.Events.UnityEventCallState.RuntimeOnly);
 	}
 	void setTimingView(){
@@ -119,8 +119,8 @@ public class OptCaptureFragment : MonoBehaviour {
 		mSlider.gameObject.SetActive (true);
 		mImageSliderBack.sprite = Screen.height > Screen.width ? drawable_timing : drawable_timing_lan;
 		mSlider.onValueChanged.SetPersistentListenerState (0, UnityEngine.Events.UnityEventCallState.Off);
-		mSlider.value = CCGlobal.device.getCapture_time ();
 		mSlider.maxValue = 4;
+		mSlider.value = CCGlobal.device.getCapture_time ();
 		mSlider.onValueChanged.SetPersistentListenerState (0, UnityEngine.Events.UnityEventCallState.RuntimeOnly);
 	}
 	void setLapseView(){

@@ -77,8 +77,8 @@ public class OptRecordFragment : MonoBehaviour{
 		mSliderRecode.gameObject.SetActive (true);
 		mImageSliderBack.sprite = Screen.height > Screen.width ? drawable_delay_tm : drawable_delay_tm_lan;
 		mSliderRecode.onValueChanged.SetPersistentListenerState (0, UnityEngine.Events.UnityEventCallState.Off);
-		mSliderRecode.value = CCGlobal.device.getRecord_delay_tm ();
 		mSliderRecode.maxValue = 6;
+		mSliderRecode.value = CCGlobal.device.getRecord_delay_tm ();
 		mSliderRecode.onValueChanged.SetPersistentListenerState (0, UnityEngine.Events.UnityEventCallState.RuntimeOnly);
 	}
 

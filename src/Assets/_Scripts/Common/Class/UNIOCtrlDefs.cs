@@ -34,8 +34,8 @@ public class UNIOCtrlDefs
 
         public string toString()
         {
-            string uid = Encoding.ASCII.GetString(UID).Trim();
-            string ip = Encoding.ASCII.GetString(IP).Trim();
+            string uid = Encoding.ASCII.GetString(UID).Trim(new char[] { '\0' });
+            string ip = Encoding.ASCII.GetString(IP).Trim(new char[] { '\0' });
             return "LanSearchInfo [UID=" + uid + ", IP=" + ip + ", port=" + port + "]";
         }
     }

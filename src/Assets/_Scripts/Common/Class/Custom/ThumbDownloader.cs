@@ -114,6 +114,21 @@ public class ThumbDownloader : MonoBehaviour {
 		return UIController.GetInstance().mMainView.mGalleryView.default_icon;
 	}
 
+	// A 24-bit BMP's rows are BGR, padded to four bytes, and begin at the header's pixel offset (content starts at byte 54)
+	public static byte[] BmpToRGB24(byte[] header, byte[] content)
+	{
+		int offset = BitConverter.ToInt32(header, 10) - 54;
+		int width = BitConverter.ToInt32(header, 18);
+		int height = BitConverter.ToInt32(header, 22);
+		int stride = (width * 3 + 3) & ~3;
+		byte[] rgb = new byte[width * height * 3];
+		for (int y = 0; y < height; y++)
+			for (int x = 0; x < width; x++)
+				for (int c = 0; c < 3; c++)
+					rgb[(y * width + x) * 3 + c] = content[offset + y * stride + x * 3 + 2 - c];
+		return rgb;
+	}
+
 	 private static IEnumerator StartDownload()
 	{
 		while(true)
@@ -122,6 +137,8 @@ public class ThumbDownloader : MonoBehaviour {
 			{
 				string url=mDownloadList[0];
 				mDownloadList.RemoveAt(0);
+				if(mNameToTexture.ContainsKey(url)) // queued again while it was downloading
+					continue;
 				using (WWW www = new WWW (url))
                 {
     				yield return www;
@@ -139,11 +156,16 @@ public class ThumbDownloader : MonoBehaviour {
                             int height = BitConverter.ToInt32(bytes, 22);
 
                             tex = new Texture2D(width, height, TextureFormat.RGB24, false);
-                            tex.LoadRawTextureData(bytesContent);
+                            tex.LoadRawTextureData(BmpToRGB24(bytes, bytesContent));
                             Color32[] colors=tex.GetPixels32();
                             tex.Resize(width, height,TextureFormat.RGB24,true);
                             tex.SetPixels32(colors);
                             tex.Apply(true);
+                        }
+                        else
+                        {
+                            tex = new Texture2D(2, 2);
+                            tex.LoadImage(bytes);
                         }
                        
                         if (tex != null)

@@ -71,9 +71,9 @@ public class UNDLRunnable
             }
             yield break;
         }
-        if(string.IsNullOrEmpty(dlFile.getUrl()))
+        if(string.IsNullOrEmpty(dlFile.getUrl()) || !Uri.TryCreate(dlFile.getUrl(), UriKind.Absolute, out Uri url))
         {
-            dlError = "dlFile url is null!";
+            dlError = "dlFile url is null or invalid!";
             if (this.runnableListener != null)
             {
                 this.runnableListener.downloadRtn(UNDLTool.TAG_DOWNLOAD_FAIL, this);
@@ -108,7 +108,7 @@ public class UNDLRunnable
         mClient.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompletedCallback);
         mClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgressChangedCallback);
         string fileName = dlFile.getPath() + Path.DirectorySeparatorChar + dlFile.getName();
-        mClient.DownloadFileAsync(new Uri(dlFile.getUrl()), fileName + "_DLTMP");
+        mClient.DownloadFileAsync(url, fileName + "_DLTMP");
        
         while (true)
         {
