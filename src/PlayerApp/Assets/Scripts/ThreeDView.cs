@@ -512,7 +512,7 @@ public class ThreeDView : MonoBehaviour {
 				Thread recordThread = new Thread(() => {
 					bExists = UNJni.StartRecord(tmp, width, height, (int)frameRate, (int)(maxGB * 1024f * 1024f));
 					while(true) {
-						if(UIController.GetInstance().mShowPhotosView.mVideoView.IsEndOfRecord() || isCancelProcess) {
+						if((UIController.GetInstance().mShowPhotosView.mVideoView.IsEndOfRecord() && b[0] == null && b[1] == null) || isCancelProcess) {
 							break;
 						}
 						Thread.Sleep(1);
@@ -564,11 +564,11 @@ public class ThreeDView : MonoBehaviour {
 
 						if(cf != 0) {
 							if(b[0] == null) {
+								texIndex = 0; // the index first, so that the record thread never takes this newer slot before the older one
 								b[0] = t.GetRawTextureData();
-								texIndex = 0;
 							} else if(b[1] == null) {
-								b[1] = t.GetRawTextureData();
 								texIndex = 1;
+								b[1] = t.GetRawTextureData();
 							}
 						}
 					} catch(Exception e) {
@@ -578,7 +578,7 @@ public class ThreeDView : MonoBehaviour {
 					}
 					cf++;
 				}
-                while (recordThread.ThreadState == ThreadState.Running) {
+                while (recordThread.IsAlive) {
                     yield return new WaitForSeconds(0.1f);
                 }
 				Application.targetFrameRate = prevTFR;
@@ -607,6 +607,7 @@ public class ThreeDView : MonoBehaviour {
 				if(mShowModeType == ShowModeType.SMT_ONE_EYE_PANO) {
 					//full pano info for google pan info
 					if(InsertXMPInfoForJpeg(ThreeDView.mLastFileSavePath, width, height, bytes) < 0) {
+						Destroy(t);
 						yield break;
 					}
 				} else {

@@ -265,11 +265,11 @@ public class IjkMediaPlayer
 			Debug.LogError("Error (" + arg1 + "," +arg2 + ")");
 			if (mOnErrorListener != null) 
 			{
-				if (mOnErrorListener((int)arg1, (int)arg2)) 
+				if (!mOnErrorListener((int)arg1, (int)arg2)) 
 				{
-	            	if (mOnSeekCompleteListener != null) 
+	            	if (mOnCompletionListener != null) 
 					{
-	               		mOnSeekCompleteListener();
+	               		mOnCompletionListener();
 	            	}
             	}
 			}

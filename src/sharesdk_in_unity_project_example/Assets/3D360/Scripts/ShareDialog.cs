@@ -98,8 +98,8 @@ public class ShareDialog : MonoBehaviour {
 
 					if (string.IsNullOrEmpty(www.error)) 
 					{
-						Toast.getInstance().Show(StringRes.GetStringByName("file_download_success"));
 						File.WriteAllBytes(downloadPath, www.bytes);
+						Toast.getInstance().Show(StringRes.GetStringByName("file_download_success"));
 						Close();
 					}
 					else
@@ -121,9 +121,9 @@ public class ShareDialog : MonoBehaviour {
 			{
 				AndroidJavaObject contentResolver = PiMessage.mCurrentActivity.Call<AndroidJavaObject>("getContentResolver");
 				AndroidJavaClass mediaStore = new AndroidJavaClass("android.provider.MediaStore$Images$Media");
-				string path = mediaStore.CallStatic<string>("insertImage", contentResolver, ThreeDView.mLastFileSavePath, this.name.ToLower().Replace(".jpg","_") + ((int)UIController.GetInstance().mThreeDView.mShowModeType).ToString() ,"XDV360");
+				string path = mediaStore.CallStatic<string>("insertImage", contentResolver, ThreeDView.mLastFileSavePath, Path.GetFileNameWithoutExtension(ThreeDView.mLastFileSavePath) ,"XDV360");
 				AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.intent.action.MEDIA_SCANNER_SCAN_FILE");
-				AndroidJavaObject uri = new AndroidJavaClass("android.net.Uri").CallStatic<AndroidJavaObject>("fromFile",new AndroidJavaObject("java.io.File", path));
+				AndroidJavaObject uri = new AndroidJavaClass("android.net.Uri").CallStatic<AndroidJavaObject>("fromFile",new AndroidJavaObject("java.io.File", ThreeDView.mLastFileSavePath));
 				intent.Call<AndroidJavaObject>("setData", uri);
 				PiMessage.mCurrentActivity.Call ("sendBroadcast", intent); 
 			}
