@@ -121,7 +121,7 @@ public class ShareDialog : MonoBehaviour {
 			{
 				AndroidJavaObject contentResolver = PiMessage.mCurrentActivity.Call<AndroidJavaObject>("getContentResolver");
 				AndroidJavaClass mediaStore = new AndroidJavaClass("android.provider.MediaStore$Images$Media");
-				string path = mediaStore.CallStatic<string>("insertImage", contentResolver, ThreeDView.mLastFileSavePath, Path.GetFileNameWithoutExtension(ThreeDView.mLastFileSavePath) ,"XDV360");
+				mediaStore.CallStatic<string>("insertImage", contentResolver, ThreeDView.mLastFileSavePath, Path.GetFileNameWithoutExtension(ThreeDView.mLastFileSavePath) ,"XDV360");
 				AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.intent.action.MEDIA_SCANNER_SCAN_FILE");
 				AndroidJavaObject uri = new AndroidJavaClass("android.net.Uri").CallStatic<AndroidJavaObject>("fromFile",new AndroidJavaObject("java.io.File", ThreeDView.mLastFileSavePath));
 				intent.Call<AndroidJavaObject>("setData", uri);
