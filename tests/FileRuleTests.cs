@@ -92,11 +92,11 @@ public class FileRuleTests
 
             string from = Media.Put(Path.Combine(App.DataDir, "download"), "A.jpg", new byte[] { 1, 2 });
             string to = Media.Put(Path.Combine(App.DataDir, "media"), "A.jpg", new byte[] { 9 });
-            Assert.True(CCGlobal.copyFile(from, to));
+            Assert.True(CCGlobal.moveFile(from, to));
             Assert.False(File.Exists(from));
             Assert.Equal(new byte[] { 1, 2 }, File.ReadAllBytes(to));
-            Assert.False(CCGlobal.copyFile(from, Path.Combine(App.DataDir, "new", "A.jpg")));
-            Assert.True(CCGlobal.copyFile(to, Path.Combine(App.DataDir, "new", "A.jpg")));
+            Assert.False(CCGlobal.moveFile(from, Path.Combine(App.DataDir, "new", "A.jpg")));
+            Assert.True(CCGlobal.moveFile(to, Path.Combine(App.DataDir, "new", "A.jpg")));
         }
     }
 

@@ -768,7 +768,7 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 				} else if (File.Exists (downFilePath)) {
 					Debug.Log (file.getName () + " has downloaded in download path!");
 					bool isSuccess = false;
-					if (CCGlobal.copyFile (downFilePath, mediaFilePath)) {
+					if (CCGlobal.moveFile (downFilePath, mediaFilePath)) {
 						isSuccess = true;
 					} else {
 						Debug.LogError(file.getName () + " copy to media path fail!");

@@ -358,10 +358,10 @@ public class CCGlobal {
 	public static string getFileSizeInByte2M(long size)
 	{
 		string filesize = string.Empty;
-		float fileGSize = 0f;
-		fileGSize = size / 1024f / 1024f;
-		fileGSize = Mathf.Round(fileGSize * 100) / 100f;
-		filesize = fileGSize +"M";
+		float fileMSize = 0f;
+		fileMSize = size / 1024f / 1024f;
+		fileMSize = Mathf.Round(fileMSize * 100) / 100f;
+		filesize = fileMSize +"M";
 		return filesize;
 	}
 
@@ -377,7 +377,7 @@ public class CCGlobal {
 	}
 
 	// move src's file to destination
-	public static bool copyFile(string from , string to)
+	public static bool moveFile(string from , string to)
 	{
 		if(!File.Exists(from))
 		{

@@ -41,7 +41,7 @@ public class UNJni{
 	public static extern int UnityDeInitNetClient();
 	
 	[DllImport (dllName, EntryPoint = "UnitySetCurrentRecordFrameNumber")]
-	public static extern void UnitySetCurrentRecordFrameNumber(int f);
+	public static extern void UnitySetCurrentRecordFrameNumber(int frameNumber);
 	
 	[DllImport (dllName, EntryPoint = "UnityGetCurrentFrameNumber")]
 	public static extern int UnityGetCurrentFrameNumber();

@@ -32,7 +32,7 @@ public class UNService : MonoBehaviour {
 	public void Update () {
 		int sid = 0;
 		int ioCtrlType = 0;
-		byte[] ioCtrlData = null;
+		byte[] uid = null;
 		byte[] data = null;
 		System.IntPtr uidBuffer = System.IntPtr.Zero;
 		int uidBufferLen = 0;
@@ -42,8 +42,8 @@ public class UNService : MonoBehaviour {
 		if(UNJni.UnityGetMessage(ref sid, ref uidBuffer, ref uidBufferLen, ref ioCtrlType, ref dataBuffer, ref dataBufferLen)) {
 			
 			if(uidBufferLen != 0) {
-				ioCtrlData = new byte[uidBufferLen];
-				Marshal.Copy(uidBuffer, ioCtrlData, 0, uidBufferLen);
+				uid = new byte[uidBufferLen];
+				Marshal.Copy(uidBuffer, uid, 0, uidBufferLen);
 			}
 			
 			if(dataBufferLen != 0) {
@@ -51,7 +51,7 @@ public class UNService : MonoBehaviour {
 				Marshal.Copy(dataBuffer, data, 0, dataBufferLen);
 			}
 			
-			IOCtrlReturnMsg msg = new IOCtrlReturnMsg(sid, ioCtrlData, (IOTYPE)ioCtrlType, data, dataBufferLen);
+			IOCtrlReturnMsg msg = new IOCtrlReturnMsg(sid, uid, (IOTYPE)ioCtrlType, data, dataBufferLen);
 			respCallbackMsg(msg);
 		}
 	}

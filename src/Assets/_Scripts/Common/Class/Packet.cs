@@ -2,45 +2,33 @@ public class Packet
 {
     public static short byteArrayToShort_Little(byte[] byt, int nBeginPos)
     {
-        System.Int16 nRet;
-
-        nRet = (System.Int16)((byt[nBeginPos + 0] & 0xff) | (System.Int16)((byt[nBeginPos + 1] & 0xff) << 8));
-
-        return nRet;
+        return (System.Int16)((byt[nBeginPos + 0] & 0xff) | (System.Int16)((byt[nBeginPos + 1] & 0xff) << 8));
     }
 
     public static int byteArrayToInt_Little(byte[] byt, int nBeginPos)
     {
-        System.Int32 nRet = 0;
-
-        nRet = (System.Int32)((byt[nBeginPos + 0] & 0xff) | (byt[nBeginPos + 1] & 0xff) << 8 | (byt[nBeginPos + 2] & 0xff) << 16 | (byt[nBeginPos + 3] & 0xff) << 24);
-
-        return nRet;
+        return (byt[nBeginPos + 0] & 0xff) | (byt[nBeginPos + 1] & 0xff) << 8 | (byt[nBeginPos + 2] & 0xff) << 16 | (byt[nBeginPos + 3] & 0xff) << 24;
     }
     public static int byteArrayToInt_Little(byte[] byt)
     {
         if (byt.Length == 1)
         {
-            return (System.Int32)(byt[0] & 0xff);
+            return byt[0] & 0xff;
         }
         if (byt.Length == 2)
         {
-            return (System.Int32)((byt[0] & 0xff) | (byt[1] & 0xff) << 8);
+            return (byt[0] & 0xff) | (byt[1] & 0xff) << 8;
         }
         if (byt.Length == 4)
         {
-            return (System.Int32)((byt[0] & 0xff) | (byt[1] & 0xff) << 8 | (byt[2] & 0xff) << 16 | (byt[3] & 0xff) << 24);
+            return (byt[0] & 0xff) | (byt[1] & 0xff) << 8 | (byt[2] & 0xff) << 16 | (byt[3] & 0xff) << 24;
         }
         return 0;
     }
 
     public static long byteArrayToLong_Little(byte[] byt, int nBeginPos)
     {
-        System.Int64 nRet = 0;
-
-        nRet = (System.Int64)((byt[nBeginPos + 0] & 0xff) | (byt[nBeginPos + 1] & 0xff) << 8 | (byt[nBeginPos + 2] & 0xff) << 16 | (long)(byt[nBeginPos + 3] & 0xff) << 24 | (long)(byt[nBeginPos + 4] & 0xff) << 32 | (long)(byt[nBeginPos + 5] & 0xff) << 40 | (long)(byt[nBeginPos + 6] & 0xff) << 48 | (long)(byt[nBeginPos + 7] & 0xff) << 56);
-
-        return nRet;
+        return (byt[nBeginPos + 0] & 0xff) | (byt[nBeginPos + 1] & 0xff) << 8 | (byt[nBeginPos + 2] & 0xff) << 16 | (long)(byt[nBeginPos + 3] & 0xff) << 24 | (long)(byt[nBeginPos + 4] & 0xff) << 32 | (long)(byt[nBeginPos + 5] & 0xff) << 40 | (long)(byt[nBeginPos + 6] & 0xff) << 48 | (long)(byt[nBeginPos + 7] & 0xff) << 56;
     }
 
     public static byte[] intToByteArray_Little(int value)

@@ -131,9 +131,8 @@ public class UNIOCtrlDefs
         }
         public string toString()
         {
-            string a = string.Empty;
-            a = Encoding.UTF8.GetString(this.firmware_version).Trim(new char[1]);
-            return new StringBuilder().Append("AW_cdr_net_config [record_quality=").Append(this.record_quality).Append(", record_duration=").Append(this.record_duration).Append(", record_delayp=").Append(this.record_delayp).Append(", record_slowp=").Append(this.record_slowp).Append(", mute=").Append(this.record_sound).Append(", photo_quality=").Append(this.photo_quality).Append(", photo_timetakephotos=").Append(this.photo_timetakephotos).Append(", photo_automatictakephotos=").Append(this.photo_automatictakephotos).Append(", photo_motiontakephotos=").Append(this.photo_motiontakephotos).Append(", exposure=").Append(this.exposure).Append(", white_balance=").Append(this.white_balance).Append(", image_rotation=").Append(this.image_rotation).Append(", led_freq=").Append(this.led_freq).Append(", led_on_off=").Append(this.led_on_off).Append(", screen_sleep=").Append(this.screen_sleep).Append(", record_switch=").Append(this.record_switch).Append(", slow_record_switch=").Append(this.slow_record_switch).Append(", language=").Append(this.language).Append(", watermark=").Append(this.watermark).Append(", dev_type=").Append(this.dev_type).Append(", firmware_version=").Append(a).Append("]").ToString(); ;
+            string firmwareVersion = Encoding.UTF8.GetString(this.firmware_version).Trim(new char[1]);
+            return new StringBuilder().Append("AW_cdr_net_config [record_quality=").Append(this.record_quality).Append(", record_duration=").Append(this.record_duration).Append(", record_delayp=").Append(this.record_delayp).Append(", record_slowp=").Append(this.record_slowp).Append(", mute=").Append(this.record_sound).Append(", photo_quality=").Append(this.photo_quality).Append(", photo_timetakephotos=").Append(this.photo_timetakephotos).Append(", photo_automatictakephotos=").Append(this.photo_automatictakephotos).Append(", photo_motiontakephotos=").Append(this.photo_motiontakephotos).Append(", exposure=").Append(this.exposure).Append(", white_balance=").Append(this.white_balance).Append(", image_rotation=").Append(this.image_rotation).Append(", led_freq=").Append(this.led_freq).Append(", led_on_off=").Append(this.led_on_off).Append(", screen_sleep=").Append(this.screen_sleep).Append(", record_switch=").Append(this.record_switch).Append(", slow_record_switch=").Append(this.slow_record_switch).Append(", language=").Append(this.language).Append(", watermark=").Append(this.watermark).Append(", dev_type=").Append(this.dev_type).Append(", firmware_version=").Append(firmwareVersion).Append("]").ToString(); ;
         }
     }
 
@@ -237,7 +236,7 @@ public class UNIOCtrlDefs
         public int currentIndex;///当前发送file list数据包索引，
 
         ///可以用来判断是否接受完总数据包（用int满足未来的要求）,从0开始
-        public byte[] filelist = new byte[992]; ///每个文件路径的长度包含\0是64字节
+        public byte[] filelist = new byte[MAX_PACKET_FILE_LIST_LEN]; ///每个文件路径的长度包含\0是64字节
                                                 ///一个包最多存放992字节的文件列表路径，即15个TF卡文件
         public AW_cdr_get_file_list(byte[] result)
         {
