@@ -49,30 +49,30 @@ public class FileItem : ListItem
             }
             mDownloadImage.SetActive(mIsDownload && mData.getDownLoad());
 
-            int has_downloaded = 0;
+            int has_downloaded = X1File.STATE_IN_INIT;
             string imgPath = string.Empty;
             string photoName = CCGlobal.MEDIA_DIR + Path.DirectorySeparatorChar + mData.getName();
             string photoTempName = CCGlobal.DOWNLOAD_DIR + Path.DirectorySeparatorChar + mData.getName();
             if (File.Exists(photoTempName)) {
-                has_downloaded = 1;
+                has_downloaded = X1File.STATE_IN_DOWNLOAD_DIR;
             }
             if (File.Exists(photoName)) {
-                has_downloaded = 2;
+                has_downloaded = X1File.STATE_IN_MEDIA_DIR;
             }
-            if (has_downloaded == 2) {
+            if (has_downloaded == X1File.STATE_IN_MEDIA_DIR) {
                 mDesc.text = mDesc.text + StringRes.GetStringByName("file_has_downloaded"); 
                 imgPath = photoName;
                 if (mData.getName() == FileDevFragment.dlName) {
                     mDesc.text += string.Format(StringRes.GetStringByName("file_downloading_in_progress"), (int)(FileDevFragment.dlProgress * 100.0f));
                 }
             } 
-            else if (has_downloaded == 0) {
+            else if (has_downloaded == X1File.STATE_IN_INIT) {
                 if (mData.getName() == FileDevFragment.dlName) {
                     mDesc.text += string.Format(StringRes.GetStringByName("file_downloading_in_progress"), (int)(FileDevFragment.dlProgress * 100.0f));
                 }
                 imgPath = mData.getUrl();
             } 
-            else if (has_downloaded == 1) {
+            else if (has_downloaded == X1File.STATE_IN_DOWNLOAD_DIR) {
                 mDesc.text = mDesc.text + StringRes.GetStringByName("file_has_cached"); 
                 imgPath = photoTempName;
             }
@@ -111,11 +111,11 @@ public class FileItem : ListItem
         }
 
         if (mNameToTexture.Count > 50) {
-            var p = mNameToTexture.GetEnumerator();
-            p.MoveNext();
-            var n = p.Current;
-            Destroy((Texture2D)n.Value);
-            mNameToTexture.Remove(n.Key);
+            var enumerator = mNameToTexture.GetEnumerator();
+            enumerator.MoveNext();
+            var oldest = enumerator.Current;
+            Destroy(oldest.Value);
+            mNameToTexture.Remove(oldest.Key);
         }
 
         if (name.ToLower().Contains(".bmp")) {

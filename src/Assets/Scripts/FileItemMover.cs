@@ -39,9 +39,9 @@ public class FileItemMover : MonoBehaviour
 
     public void OnScrollRectChange(Vector2 v) {
         int row = (int)transform.localPosition.y / 120;
-        var trans = mAdapterTrans.localPosition;
-        trans.y = -row * 120;
-        mAdapterTrans.localPosition = trans;
+        var adapterPos = mAdapterTrans.localPosition;
+        adapterPos.y = -row * 120;
+        mAdapterTrans.localPosition = adapterPos;
         int pos = mAdapterTrans.GetChild(0).GetComponent<ListItem>().GetPosition();
         if (pos != row) {
             if (pos > row) {

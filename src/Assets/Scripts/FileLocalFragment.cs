@@ -53,24 +53,24 @@ public class FileLocalFragment : FileFragmentBase {
 
         CCGlobal.checkDir(CCGlobal.MEDIA_DIR);
 
-        DirectoryInfo d = new DirectoryInfo(CCGlobal.MEDIA_DIR);
-        if (d.Exists) {
-            List<FileInfo> f = new List<FileInfo>(d.GetFiles("*.mp4"));
-            f.AddRange(d.GetFiles("*.jpg"));
-            f.AddRange(d.GetFiles("*" + CCGlobal.DL_TMP_TAG)); // the downloads' leftovers (found by "*.mp4" on Windows only)
+        DirectoryInfo dir = new DirectoryInfo(CCGlobal.MEDIA_DIR);
+        if (dir.Exists) {
+            List<FileInfo> files = new List<FileInfo>(dir.GetFiles("*.mp4"));
+            files.AddRange(dir.GetFiles("*.jpg"));
+            files.AddRange(dir.GetFiles("*" + CCGlobal.DL_TMP_TAG)); // the downloads' leftovers (found by "*.mp4" on Windows only)
 
-            if (f.Count > 0) {
-                f.Sort((FileInfo x, FileInfo y) => { return x.Name.CompareTo(y.Name); });
-                for (int i = 0; i < f.Count; i++) {
-                    if (f[i].FullName.Contains("_DLTMP")) {
+            if (files.Count > 0) {
+                files.Sort((FileInfo x, FileInfo y) => { return x.Name.CompareTo(y.Name); });
+                for (int i = 0; i < files.Count; i++) {
+                    if (files[i].FullName.Contains(CCGlobal.DL_TMP_TAG)) {
                         if (!FileDevFragment.isDownLoad) {
-                            f[i].Delete();
+                            files[i].Delete();
                         }
                          Debug.Log("Find Tmp File in local!");
                     }
                     else {
-                        X1File x1File = new X1File(f[i].FullName);
-                        x1File.setSize(f[i].Length);
+                        X1File x1File = new X1File(files[i].FullName);
+                        x1File.setSize(files[i].Length);
                         x1File.setEditing(false);
                         
                         if (x1File.getType() == X1File.TYPE_VIDEO) {
@@ -226,47 +226,47 @@ public class FileLocalFragment : FileFragmentBase {
     protected override void BrowserFile(X1File openFile) {
         string[] names = null;
         string[] paths = null;
-        List<X1File> p = null;  // all Photos or all Videos
-        int mCurrentIndex = 0;
+        List<X1File> files = null;  // all Photos or all Videos
+        int openIndex = 0;
 
         bool isPhoto = false;
         if (openFile.getType() == X1File.TYPE_PHOTO)
         {
             isPhoto = true;
-            p = photoFiles;
+            files = photoFiles;
         }
         else
         {
             // video
             isPhoto = false;
-            p = videoFiles;
+            files = videoFiles;
         }
 
-        int mCount = p.Count;
+        int fileCount = files.Count;
 
-        names = new string[mCount];
-        paths = new string[mCount];
+        names = new string[fileCount];
+        paths = new string[fileCount];
 
-        for (int i = 0; i < mCount; i++) {
-            names[i] = p[i].getName();
+        for (int i = 0; i < fileCount; i++) {
+            names[i] = files[i].getName();
             if (isPhoto)
             {
-                paths[i] = "file:///" + p[i].getLocation();
+                paths[i] = "file:///" + files[i].getLocation();
             }
             else
             {
-                paths[i] = p[i].getLocation();
+                paths[i] = files[i].getLocation();
             }
 
             if (names[i].ToLower() == openFile.getName().ToLower()) {
-                mCurrentIndex = i;
+                openIndex = i;
             }
         }
 
         if (null == paths || paths.Length <= 0) {
             return;
         }
-        UIController.GetInstance().OpenShowPhotoView(isPhoto ? ThreeDView.ThreeDType.TDT_SHOW_PHOTO : ThreeDView.ThreeDType.TDT_SHOW_VIDEO, names, paths, mCurrentIndex);
+        UIController.GetInstance().OpenShowPhotoView(isPhoto ? ThreeDView.ThreeDType.TDT_SHOW_PHOTO : ThreeDView.ThreeDType.TDT_SHOW_VIDEO, names, paths, openIndex);
     }
 
     public void OpenSelectDirectoryDialog()

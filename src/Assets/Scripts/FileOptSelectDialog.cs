@@ -75,8 +75,8 @@ public class FileOptSelectDialog : MonoBehaviour
         }
     }
 
-    public void OnClickVideoHardwareToggle(bool b) {
-        PlayerPrefs.SetInt("video_hardware", b ? 1 : 0);
+    public void OnClickVideoHardwareToggle(bool isOn) {
+        PlayerPrefs.SetInt("video_hardware", isOn ? 1 : 0);
         PlayerPrefs.Save();
     }
 }

@@ -4,7 +4,7 @@ public abstract class ListItem : MonoBehaviour
 {
     protected int mPosition;
     
-    public abstract void Refresh(ListAdapter adapter, bool b);
+    public abstract void Refresh(ListAdapter adapter, bool isDownload);
 
     public virtual void SetPosition(int pos) {
         mPosition = pos;

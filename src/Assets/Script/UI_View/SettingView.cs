@@ -78,9 +78,9 @@ public class SettingView : MonoBehaviour
     private void RefreshList()
     {
         //清空列表
-        foreach (Transform va in mListRoot)
+        foreach (Transform child in mListRoot)
         {
-            UnityEngine.Object.Destroy(va.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
 
         for (int groupid = 0; groupid < arrayGroupNames.Count; groupid++)
@@ -112,23 +112,23 @@ public class SettingView : MonoBehaviour
             arrayType = int.Parse(arrayItemTags[group][id]);
         }
 
-        GameObject temp = null;
+        GameObject itemObj = null;
         if (arrayType == -1)
         {
-            temp = Instantiate(mStaticPrefab);//静态的灰色控件
+            itemObj = Instantiate(mStaticPrefab);//静态的灰色控件
         }
         else if (arrayType == 3)//带开关控件的设置项
         {
-            temp = Instantiate(mTogglePrefab);
+            itemObj = Instantiate(mTogglePrefab);
         }
         else
         {
-            temp = Instantiate(mButtonPrefab);//按钮控件
+            itemObj = Instantiate(mButtonPrefab);//按钮控件
         }
-        temp.name = group+""+id;//应该是名字
+        itemObj.name = group+""+id;//应该是名字
 
-        temp.transform.SetParent(mListRoot, false);
-        SettingItem item = temp.GetComponent<SettingItem>();
+        itemObj.transform.SetParent(mListRoot, false);
+        SettingItem item = itemObj.GetComponent<SettingItem>();
         item.mGroup = group;
         item.mId = id;
         item.mParent = this;
@@ -521,8 +521,7 @@ public class SettingView : MonoBehaviour
             Debug.LogError("sendIOCtrlMsgToDevs() error msg == null");
             return;
         }
-        UNTool utool = UNTool.getInstance();
-        utool.sendIOCtrlMsg(msg);
+        UNTool.getInstance().sendIOCtrlMsg(msg);
     }
     
 

@@ -126,9 +126,9 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
         switch (ioCtrlType)
         {
             case IOTYPE.NAT_CMD_CHECK_TF_CARD_RESP:
-                UNIOCtrlDefs.AW_cdr_tf_capacity tflist = new UNIOCtrlDefs.AW_cdr_tf_capacity(rtnMsg.getData());
-                CCGlobal.device.setRemain(tflist.remain);
-                CCGlobal.device.setTotal(tflist.total);
+                UNIOCtrlDefs.AW_cdr_tf_capacity capInfo = new UNIOCtrlDefs.AW_cdr_tf_capacity(rtnMsg.getData());
+                CCGlobal.device.setRemain(capInfo.remain);
+                CCGlobal.device.setTotal(capInfo.total);
                 refreshTFCardResp();
                 break;
             case IOTYPE.NAT_CMD_GET_FILE_LIST_RESP:
@@ -262,11 +262,11 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 
         if (filelist.currentIndex == filelist.totalCnt - 1)
         {
-            handleIOCtrlReapCombineFileLists(tmpFileList);
+            handleIOCtrlRespCombineFileLists(tmpFileList);
         }
     }
 
-    private void handleIOCtrlReapCombineFileLists(List<UNIOCtrlDefs.AW_cdr_get_file_list> tmpFile_lists)
+    private void handleIOCtrlRespCombineFileLists(List<UNIOCtrlDefs.AW_cdr_get_file_list> tmpFile_lists)
     {
         if (tmpFile_lists == null)
         {
@@ -331,10 +331,10 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 			tmpFile.setSize(fileSize);
 
 			switch (tmpFile.getType()) {
-			case 0:
+			case X1File.TYPE_PHOTO:
 				photoFiles.Add(tmpFile);
 				break;
-			case 1:
+			case X1File.TYPE_VIDEO:
 				videoFiles.Add(tmpFile);
 				break;
 			}
@@ -370,8 +370,8 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 			X1File file;
 			for (int i = 0; i < count; i++) {
 				file = list [i];
-				file.setUrl (setFileName2Base64 (file.getLocation ()));
-				if (file.getType () == 1) {
+				file.setUrl (getFileUrl (file.getLocation ()));
+				if (file.getType () == X1File.TYPE_VIDEO) {
 					string thumburl = baseUrl + Path.DirectorySeparatorChar + "mnt/extsd/video/.thumb/" + CCGlobal.getFileNameNoEx (file.getName ()) + ".bmp";
 					string thumbloc = CCGlobal.THUMB_DIR + Path.DirectorySeparatorChar +  CCGlobal.getFileNameNoEx (file.getName ()) + ".bmp";
 					file.setThumbLocal (thumbloc);
@@ -404,12 +404,9 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 		return isEmpty;
 	}
 
-	string setFileName2Base64 (string name)
+	string getFileUrl (string name)
 	{
-		string fileUrl = string.Empty;
-			fileUrl = baseUrl  + name;
-
-		return fileUrl;
+		return baseUrl  + name;
 	}
 
 	void handleSendGetThumbNail (X1File file)
@@ -474,32 +471,32 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 	{
 		string[] filePaths = null;
 		string[] fileNames = null;
-		List<X1File> tmpFileList;
+		List<X1File> files;
 		int openIndex = 0;
 		long openFileSize = openFile.getSize ();
-		bool isByte = false;
+		bool isPhoto = false;
 
-		if (openFile.getType() == 0) {
-			isByte = true;
-			tmpFileList = photoFiles;
+		if (openFile.getType() == X1File.TYPE_PHOTO) {
+			isPhoto = true;
+			files = photoFiles;
 		} else {
-			isByte = false;
-			tmpFileList = videoFiles;
+			isPhoto = false;
+			files = videoFiles;
 		}
 
-		int fileCount = tmpFileList.Count;
+		int fileCount = files.Count;
 		filePaths = new string[fileCount];
 		fileNames = new string[fileCount];
 
 		for (int i = 0; i < fileCount; i++) {
-			X1File file = tmpFileList [i];
+			X1File file = files [i];
 			fileNames [i] = file.getName ();
 
 			//先查看该文件本地预览的文件是否存在
-			if (isByte) {
-				if (getFileState (file) == 1) {
+			if (isPhoto) {
+				if (getFileState (file) == X1File.STATE_IN_DOWNLOAD_DIR) {
 					filePaths [i] = "file:///" + CCGlobal.DOWNLOAD_DIR + "/" + file.getName ();
-				} else if (getFileState (file) == 2) {
+				} else if (getFileState (file) == X1File.STATE_IN_MEDIA_DIR) {
 					filePaths [i] = "file:///" + CCGlobal.MEDIA_DIR + "/" + file.getName ();
 				} else {
 					filePaths [i] = file.getUrl ();
@@ -517,13 +514,13 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 			return;
 		}
 		int openFileState = getFileState (openFile);
-		if ((openFile.getType () == 1)
-			&& (openFileState == 0)) {
+		if ((openFile.getType () == X1File.TYPE_VIDEO)
+			&& (openFileState == X1File.STATE_IN_INIT)) {
             long left_sd = FileLocalFragment.size_left;
 			long file_size = openFileSize / 1024 / 1024;
 			Debug.Log ("file_size = " + file_size + " left-size = " + left_sd / 1024 / 1024 + "   cha = " + (left_sd / 1024 / 1024 - file_size));
 		}
-		UIController.GetInstance ().OpenShowPhotoView (isByte ? ThreeDView.ThreeDType.TDT_SHOW_PHOTO : ThreeDView.ThreeDType.TDT_SHOW_VIDEO, fileNames, filePaths, openIndex);
+		UIController.GetInstance ().OpenShowPhotoView (isPhoto ? ThreeDView.ThreeDType.TDT_SHOW_PHOTO : ThreeDView.ThreeDType.TDT_SHOW_VIDEO, fileNames, filePaths, openIndex);
 	}
 
 	//检查文件状态
@@ -531,11 +528,11 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 	{
 		string tmpFileName = file.getName ();
 		if (File.Exists (CCGlobal.MEDIA_DIR + "/" + tmpFileName)) {
-			return 2;
+			return X1File.STATE_IN_MEDIA_DIR;
 		} else if (File.Exists (CCGlobal.DOWNLOAD_DIR + "/" + tmpFileName)) {
-			return 1;
+			return X1File.STATE_IN_DOWNLOAD_DIR;
 		} else {
-			return 0;
+			return X1File.STATE_IN_INIT;
 		}
 	}
 
@@ -551,10 +548,10 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 		});
 	}
 
-	public void setDownMode (bool b)
+	public void setDownMode (bool isDownMode)
 	{
-		Debug.Log ("setDownMode() isEdit == " + b);
-		if (!b && selectDownLoadFiles != null && selectDownLoadFiles.Count > 0) {
+		Debug.Log ("setDownMode() isEdit == " + isDownMode);
+		if (!isDownMode && selectDownLoadFiles != null && selectDownLoadFiles.Count > 0) {
 			//handle if is multi download
 			int count = selectDownLoadFiles.Count;
 			for (int i = 0; i < count; i++) {
@@ -735,8 +732,8 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 		if (selectedFiles != null && 0 < selectedFiles.Count) {
 			for (int i = 0; i < selectedFiles.Count; i++) {
 				files_size += selectedFiles [i].getSize ();
-				long size_left = getSDAvailableSize ();
-				if (files_size >= size_left - 204857600) {
+				long sdAvailableSize = getSDAvailableSize ();
+				if (files_size >= sdAvailableSize - 204857600) {
 					Debug.LogError("no more localsize");
 					Toast.getInstance ().Show (StringRes.GetStringByName ("big_file_storage_notenougth_download_fail"));
 					setEditMode (false);
@@ -751,7 +748,7 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 			string downFilePath;
 			string mediaFilePath;
 			bool has_stop = false;
-            long xsd = FileLocalFragment.size_left;
+            long localSizeLeft = FileLocalFragment.size_left;
 			for (int i = 0; i < count; i++) {
 				file = selectedFiles [i];
 				file.setEditing (false);
@@ -788,13 +785,12 @@ public class FileDevFragment : FileFragmentBase, UNDLToolCallbackListener
 					file.setDownLoad (false);
 				} else {
 
-                    long left_sd = xsd;
 					long file_size = file.getSize ();
-					if ((left_sd / 1024 / 1024 - (file_size / 1024 / 1024))* 1024 * 1024 <= (SIZE_LIMIT_LEFT << 20)) {
+					if ((localSizeLeft / 1024 / 1024 - (file_size / 1024 / 1024))* 1024 * 1024 <= (SIZE_LIMIT_LEFT << 20)) {
 						Debug.LogError("downloadfile:" + file.getName() + " TOO BIG!");
 						Toast.getInstance ().Show (StringRes.GetStringByName ("big_file_storage_notenougth_download_fail"));
 					} else {
-						xsd -= file.getSize();
+						localSizeLeft -= file.getSize();
 						df = new UNDLFile (file.getName (), file.getUrl (), CCGlobal.MEDIA_DIR, file.getSize ());
 						UNDLTool.getInstance ().downloadFile (df);
 
