@@ -202,22 +202,22 @@ public class ShowPhotosView : MonoBehaviour {
 		StartCoroutine(mImageView.OpenPhoto(mUrls[mCurrnetIndex]));
 	}
 
-	public void OnShowModeChange(int v)
+	public void OnShowModeChange(int index)
 	{
 		mSaveTexButtonObj.SetActive (true);
-		if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.SMT_NONE)
+		if (int.Parse (mShowModeDropdown.options [index].text) == (int)ThreeDView.ShowModeType.SMT_NONE)
 		{
 			SetShowModeDropdownValue (UIController.GetInstance ().mThreeDView.mShowModeType);
 			UIController.GetInstance ().mThreeDView.SetGravityAndCamDirToggle (mGravityToggle, mCamDevDirToggle);
 		} else {
-			if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.SMT_SPHERE_IN) {
+			if (int.Parse (mShowModeDropdown.options [index].text) == (int)ThreeDView.ShowModeType.SMT_SPHERE_IN) {
 				mSaveTexButtonObj.SetActive (false);
 			}
-			if (int.Parse (mShowModeDropdown.options [v].text) == (int)ThreeDView.ShowModeType.SMT_VR) {
+			if (int.Parse (mShowModeDropdown.options [index].text) == (int)ThreeDView.ShowModeType.SMT_VR) {
 				mSaveTexButtonObj.SetActive (false);
 				mUIObj.SetActive (false);
 			}
-			UIController.GetInstance ().mThreeDView.mShowModeType = (ThreeDView.ShowModeType)(int.Parse (mShowModeDropdown.options [v].text));
+			UIController.GetInstance ().mThreeDView.mShowModeType = (ThreeDView.ShowModeType)(int.Parse (mShowModeDropdown.options [index].text));
 			UIController.GetInstance ().mThreeDView.SetGravityAndCamDirToggle (mGravityToggle, mCamDevDirToggle);
 		}
 	}
@@ -248,7 +248,7 @@ public class ShowPhotosView : MonoBehaviour {
 		} else if (mThreeDType == ThreeDView.ThreeDType.TDT_SHOW_VIDEO) {
 			//视频还需要获取视频的宽高信息
 			FrameInfo unityFrameInfo=(FrameInfo)Marshal.PtrToStructure(UNJni.UnityGetUnityFrameInfo(), typeof(FrameInfo));
-			width = (int)(unityFrameInfo.width*1.0f);
+			width = unityFrameInfo.width;
 			frameRate = (int)((unityFrameInfo.frameRate) / (unityFrameInfo.totalTime));
 		}
         if (width > SystemInfo.maxTextureSize)

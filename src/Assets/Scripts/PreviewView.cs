@@ -551,7 +551,7 @@ public class PreviewView : MonoBehaviour {
         string firmware_version = string.Empty;
         firmware_version = System.Text.Encoding.UTF8.GetString(config.firmware_version).Trim('\0');
         CCGlobal.device.setFirmware_version(firmware_version);
-        CCGlobal.modifyDevValueInFileByUID(CCGlobal.device.getUid(), "version", CCGlobal.device.getFirmware_version());
+        CCGlobal.modifyDevValueInFileByUID(CCGlobal.device.getUid(), CCGlobal.XTAG_VERSION, CCGlobal.device.getFirmware_version());
 
         refreshRecordSwitch();
         refreshCaptureFragmentsView();

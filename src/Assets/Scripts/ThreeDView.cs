@@ -76,8 +76,8 @@ public class ThreeDView : MonoBehaviour {
 
 	private float mDoubleClickScaleSize;
 
-	public void Open(ThreeDType t, bool isCaptureMode) {
-        mThreeDType = t;
+	public void Open(ThreeDType type, bool isCaptureMode) {
+        mThreeDType = type;
         gameObject.SetActive(true);
         OnWindowsSizeChanged();
         switch (mThreeDType) {
@@ -156,12 +156,12 @@ public class ThreeDView : MonoBehaviour {
 			foreach(Transform child in mSelectShowMode.transform) {
 				child.gameObject.SetActive(false);
 			}
-			var s = mSelectShowMode.GetComponent<ShowMode>();
+			var showMode = mSelectShowMode.GetComponent<ShowMode>();
 			if (isCaptureMode) {
-				s.mAspectRatio = 1.33f;
+				showMode.mAspectRatio = 1.33f;
 				mSelectShowMode.transform.GetChild(0).gameObject.SetActive(true);
 			} else {
-				s.mAspectRatio = 1.77f;
+				showMode.mAspectRatio = 1.77f;
 				mSelectShowMode.transform.GetChild(1).gameObject.SetActive(true);
 			}
 			OnCameraPixelRectChange();
@@ -375,8 +375,8 @@ public class ThreeDView : MonoBehaviour {
 		mSelectShowMode.transform.localPosition = localPos;
 	}
 
-	public void SetFullScreenMode(bool b) {
-		if(b) {
+	public void SetFullScreenMode(bool isFullScreen) {
+		if(isFullScreen) {
             mNormalCamera.rect = new Rect(0f, 0f, 1f, 1f);
             mNormalCamera.backgroundColor = Color.black;
 		} else {
@@ -453,7 +453,7 @@ public class ThreeDView : MonoBehaviour {
 		if(mSelectShowMode != null) {
 
 			bool isCancelProcess = false;
-			float maxGB = 10f;
+			float bitrateMbit = 10f;
 			if(type == ThreeDType.TDT_SHOW_PHOTO) {
 				UIController.GetInstance().mMidDialog.Show(StringRes.GetStringByName("is_expansionint_tex"), 20);
 			} else {
@@ -477,67 +477,65 @@ public class ThreeDView : MonoBehaviour {
 				if(height % 2 == 1) {
 					height -= 1;
 				}
-				maxGB = maxGB * (width * height * frameRate / 48470400f);
+				bitrateMbit = bitrateMbit * (width * height * frameRate / 48470400f);
 			}
 			rt = RenderTexture.GetTemporary(width, height, 16, RenderTextureFormat.Default, RenderTextureReadWrite.Default);
 
 			RenderTexture prevRT = RenderTexture.active;
 			RenderTexture.active = rt;
 			mNormalCamera.targetTexture = rt;
-			float fov = mNormalCamera.orthographicSize;
+			float prevOrthographicSize = mNormalCamera.orthographicSize;
 			mNormalCamera.orthographicSize = StaticDefine.gViewOrthographicSize;
 			mNormalCamera.enabled = false;
 
-			Texture2D t = new Texture2D(rt.width, rt.height, TextureFormat.RGB24, false);
-			string tmpMp4FilePath;
-			string tmp = path + "/" + name.ToLower().Replace(".mp4", "_") + ((int)mShowModeType)  + ".mp4";
-			tmpMp4FilePath = tmp;
+			Texture2D frameTex = new Texture2D(rt.width, rt.height, TextureFormat.RGB24, false);
+			string tmpMp4FilePath = path + "/" + name.ToLower().Replace(".mp4", "_") + ((int)mShowModeType)  + ".mp4";
 
 			if(type == ThreeDType.TDT_SHOW_PHOTO) {
 				RenderTexture.active = rt;
 				mNormalCamera.Render();
 
-				t.ReadPixels(new Rect(0,0, t.width, t.height), 0,0);
+				frameTex.ReadPixels(new Rect(0,0, frameTex.width, frameTex.height), 0,0);
 				RenderTexture.active = prevRT;
 			} else if(type == ThreeDType.TDT_SHOW_VIDEO) {
-				if(File.Exists(tmp)) {
-					File.Delete(tmp);
+				if(File.Exists(tmpMp4FilePath)) {
+					File.Delete(tmpMp4FilePath);
 				}
 				int frameCount = 0;
 				UNJni.UnitySetCurrentRecordFrameNumber(0);
-				int cf = 0;
+				int renderedCount = 0;
 				int texIndex = -1;
-				byte[][] b = new byte[2][];
-				int bExists = 1;
+				byte[][] frameBuffers = new byte[2][];
+				int recordStartResult = 1;
 				Thread recordThread = new Thread(() => {
-					bExists = UNJni.StartRecord(tmp, width, height, (int)frameRate, (int)(maxGB * 1024f * 1024f));
+					recordStartResult = UNJni.StartRecord(tmpMp4FilePath, width, height, (int)frameRate, (int)(bitrateMbit * 1024f * 1024f));
 					while(true) {
-						if((UIController.GetInstance().mShowPhotosView.mVideoView.IsEndOfRecord() && b[0] == null && b[1] == null) || isCancelProcess) {
+						if((UIController.GetInstance().mShowPhotosView.mVideoView.IsEndOfRecord() && frameBuffers[0] == null && frameBuffers[1] == null) || isCancelProcess) {
 							break;
 						}
 						Thread.Sleep(1);
 						int index = -1;
-						if(b[0] != null && b[1] != null) {
+						if(frameBuffers[0] != null && frameBuffers[1] != null) {
 							index = texIndex != -1 ? 1 - texIndex : 0;
-						} else if(b[0] != null) {
+						} else if(frameBuffers[0] != null) {
 							index = 0;
-						} else if(b[1] != null) {
+						} else if(frameBuffers[1] != null) {
 							index = 1;
 						}
 						if(index != -1) {
-							GCHandle handle = GCHandle.Alloc(b[index], GCHandleType.Pinned);
+							GCHandle handle = GCHandle.Alloc(frameBuffers[index], GCHandleType.Pinned);
 							try {
 								UNJni.RecordFrame(handle.AddrOfPinnedObject());
 							} finally {
 								handle.Free();
 							}
-							b[index] = null;
+							frameBuffers[index] = null;
 						}
 					}
 					UNJni.StopRecord();
 				});
 				recordThread.Start();
-				while(bExists == 1) {
+				while(recordStartResult == 1) {
 					yield return new WaitForSeconds(0.1f);
 				}
 				ShowPhotosView.mMediaPlayerCtrl.Play();
@@ -547,28 +545,28 @@ public class ThreeDView : MonoBehaviour {
 					if(UIController.GetInstance().mShowPhotosView.mVideoView.IsEndOfRecord() || isCancelProcess) {
 						break;
 					}
-					int nf = UNJni.UnityGetCurrentFrameNumber();
-					if(frameCount >= nf || (b[0] != null && b[1] != null)) {
+					int playerFrameNumber = UNJni.UnityGetCurrentFrameNumber();
+					if(frameCount >= playerFrameNumber || (frameBuffers[0] != null && frameBuffers[1] != null)) {
 						yield return new WaitForFixedUpdate();
 						continue;
 					}
 					try {
 						RenderTexture.active = rt;
 						mNormalCamera.Render();
-						t.ReadPixels(new Rect(0,0, t.width, t.height), 0,0);
+						frameTex.ReadPixels(new Rect(0,0, frameTex.width, frameTex.height), 0,0);
 						RenderTexture.active = prevRT;
-						frameCount = nf;
+						frameCount = playerFrameNumber;
 						UNJni.UnitySetCurrentRecordFrameNumber(frameCount);
 
-						UIController.GetInstance().mMidDialog.SetTitle(string.Format(StringRes.GetStringByName("is_expansionint_video"), cf));
+						UIController.GetInstance().mMidDialog.SetTitle(string.Format(StringRes.GetStringByName("is_expansionint_video"), renderedCount));
 
-						if(cf != 0) {
-							if(b[0] == null) {
+						if(renderedCount != 0) {
+							if(frameBuffers[0] == null) {
 								texIndex = 0; // the index first, so that the record thread never takes this newer slot before the older one
-								b[0] = t.GetRawTextureData();
-							} else if(b[1] == null) {
+								frameBuffers[0] = frameTex.GetRawTextureData();
+							} else if(frameBuffers[1] == null) {
 								texIndex = 1;
-								b[1] = t.GetRawTextureData();
+								frameBuffers[1] = frameTex.GetRawTextureData();
 							}
 						}
 					} catch(Exception e) {
@@ -576,7 +574,7 @@ public class ThreeDView : MonoBehaviour {
 						//这里不需要异常中断转码，只是视频最后一次转码某一帧报错，顶多不转最后一帧
 						Debug.LogException(e);
 					}
-					cf++;
+					renderedCount++;
 				}
                 while (recordThread.IsAlive) {
                     yield return new WaitForSeconds(0.1f);
@@ -588,12 +586,12 @@ public class ThreeDView : MonoBehaviour {
 			}
 
 			mNormalCamera.enabled = true;
-			mNormalCamera.orthographicSize = fov;
+			mNormalCamera.orthographicSize = prevOrthographicSize;
 			mNormalCamera.targetTexture = null;
 			RenderTexture.ReleaseTemporary(rt);
 
 			if(type == ThreeDType.TDT_SHOW_PHOTO) {
-				byte[] bytes = t.EncodeToJPG();
+				byte[] bytes = frameTex.EncodeToJPG();
 
 				UIController.GetInstance().mMidDialog.Show(StringRes.GetStringByName("is_saving_tex"), 20);
 
@@ -607,7 +605,7 @@ public class ThreeDView : MonoBehaviour {
 				if(mShowModeType == ShowModeType.SMT_ONE_EYE_PANO) {
 					//full pano info for google pan info
 					if(InsertXMPInfoForJpeg(ThreeDView.mLastFileSavePath, width, height, bytes) < 0) {
-						Destroy(t);
+						Destroy(frameTex);
 						yield break;
 					}
 				} else {
@@ -648,7 +646,7 @@ public class ThreeDView : MonoBehaviour {
 				#endif
 			}
 
-			Destroy(t);
+			Destroy(frameTex);
 			UIController.GetInstance().mMidDialog.Close();
 		}
 	}

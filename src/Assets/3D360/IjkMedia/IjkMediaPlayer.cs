@@ -265,7 +265,7 @@ public class IjkMediaPlayer
 			Debug.LogError("Error (" + arg1 + "," +arg2 + ")");
 			if (mOnErrorListener != null) 
 			{
-				if (!mOnErrorListener((int)arg1, (int)arg2)) 
+				if (!mOnErrorListener(arg1, arg2)) 
 				{
 	            	if (mOnCompletionListener != null) 
 					{
@@ -286,7 +286,7 @@ public class IjkMediaPlayer
 
 			if (mOnInfoListener != null) 
 			{
-			    mOnInfoListener((int)arg1, (int)arg2);
+			    mOnInfoListener(arg1, arg2);
 			}
 			return;
 		case MEDIA_TIMED_TEXT:

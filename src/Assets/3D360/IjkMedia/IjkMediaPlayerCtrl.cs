@@ -117,7 +117,7 @@ public class IjkMediaPlayerCtrl : MonoBehaviour , IMediaPlayerCtrlBase
 			mCurrentBufferPercentage = 0;
 
 			Debug.Log("mMediaPlayer.setDataSource(mUri.ToString())");
-			mMediaPlayer.setDataSource(mUri.ToString());
+			mMediaPlayer.setDataSource(mUri);
 
 			Debug.Log("mMediaPlayer.prepareAsync()");
 			mMediaPlayer.prepareAsync();
@@ -136,10 +136,8 @@ public class IjkMediaPlayerCtrl : MonoBehaviour , IMediaPlayerCtrlBase
 
 	public IjkMediaPlayer createPlayer() 
 	{
-		IjkMediaPlayer mediaPlayer = null;
 		Debug.Log("createPlayer()");
-		mediaPlayer = new IjkMediaPlayer();
-		return mediaPlayer;
+		return new IjkMediaPlayer();
 	}
 
 	// from MediaController
@@ -221,9 +219,9 @@ public class IjkMediaPlayerCtrl : MonoBehaviour , IMediaPlayerCtrlBase
 		}
 	}
 
-	public void SetSeekBarValue(float s) 
+	public void SetSeekBarValue(float seekBarValue) 
 	{
-		int target_pos = (int)(GetDuration() * s);
+		int target_pos = (int)(GetDuration() * seekBarValue);
 		seekTo(target_pos);
 	}
 

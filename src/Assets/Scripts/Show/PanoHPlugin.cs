@@ -17,10 +17,10 @@ public class PanoHPlugin : MonoBehaviour
 	// by some script. This means we have to DllImport at least
 	// one function in some active script.
 
-	[DllImport ("ipcamera")]
+	[DllImport (dllName)]
 	private static extern void SetTextureFromUnity(System.IntPtr textureY, System.IntPtr textureU, System.IntPtr textureV);
 
-	[DllImport ("ipcamera")]
+	[DllImport (dllName)]
 	private static extern IntPtr GetRenderEventFunc();
 	
 	// We'll also pass native pointer to a texture in Unity.
