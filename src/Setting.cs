@@ -22,28 +22,28 @@ public class Setting
         if (HasSetting())
         {
             string text = File.ReadAllText("setting.txt");
-            string[] array = text.Split(new char[]
+            string[] lines = text.Split(new char[]
             {
                 '\n'
             });
 
-            foreach (string lineArr in array)
+            foreach (string line in lines)
             {
-                if (!lineArr.Contains("="))
+                if (!line.Contains("="))
                 {
                     continue;
                 }
 
-                string[] arr = lineArr.Split(new char[]
+                string[] parts = line.Split(new char[]
                 {
                     '='
                 }, 2);
-                if (arr.Length != 2)
+                if (parts.Length != 2)
                 {
                     continue;
                 }
-                string key = arr[0].Trim();
-                string value = arr[1].Trim();
+                string key = parts[0].Trim();
+                string value = parts[1].Trim();
 
                 if (mSettingDic.ContainsKey(key))
                 {

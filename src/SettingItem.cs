@@ -28,11 +28,11 @@ public class SettingItem : MonoBehaviour
         }
     }
     
-    public void OnToggleChange(bool b)
+    public void OnToggleChange(bool isOn)
     {
         if (mParent && !mIgnoreToggleChange)
         {
-            mParent.OnToggleChange(mGroup, mId, b);
+            mParent.OnToggleChange(mGroup, mId, isOn);
         }
     }
 }

@@ -58,9 +58,9 @@ public class StringRes : MonoBehaviour {
 			break;
 		}
 		StringsXml = Resources.Load<TextAsset> (language + "/strings").text;
-		SecurityParser mSecurityParser = new SecurityParser ();
-		mSecurityParser.LoadXml (StringsXml);
-		SecurityElement se = mSecurityParser.ToXml ();
+		SecurityParser parser = new SecurityParser ();
+		parser.LoadXml (StringsXml);
+		SecurityElement se = parser.ToXml ();
 		if(null != se){
 			foreach(SecurityElement v in se.Children){
 				if (v.Tag == "string") {
@@ -68,27 +68,27 @@ public class StringRes : MonoBehaviour {
 				}
 			}
 		}
-		mSecurityParser.LoadXml (ArraysXml);
-		se = mSecurityParser.ToXml ();
+		parser.LoadXml (ArraysXml);
+		se = parser.ToXml ();
 		if(null != se){
 			foreach(SecurityElement v in se.Children){
-				List<string> mList = new List<string> ();
+				List<string> list = new List<string> ();
 				if (v.Tag == "string-array") {
 					foreach (SecurityElement s in v.Children) {
 						if (s.Text == null) {
-							mList.Add (string.Empty);
+							list.Add (string.Empty);
 						} else if (s.Text.StartsWith ("@string/")) {
-							mList.Add (GetStringByName (s.Text.Substring (8)));
+							list.Add (GetStringByName (s.Text.Substring (8)));
 						} else {
-							mList.Add (s.Text);
+							list.Add (s.Text);
 						}
 					}
 				} else if (v.Tag == "integer-array") {
 					foreach (SecurityElement s in v.Children) {
-						mList.Add (s.Text);
+						list.Add (s.Text);
 					}
 				}
-				mNameToArrayDic.Add (v.Attribute ("name"), mList);
+				mNameToArrayDic.Add (v.Attribute ("name"), list);
 			}
 		}
 	}

@@ -90,7 +90,7 @@ public class UIController : MonoBehaviour {
 		StringRes.Init ();
         Setting.Init();
 		mMainView.mSettingView.initDatas ();
-		mThreeDView.mShowModeType = (ThreeDView.ShowModeType)PlayerPrefs.GetInt ("preview_mode",1);
+		mThreeDView.mShowModeType = (ThreeDView.ShowModeType)PlayerPrefs.GetInt ("preview_mode",(int)ThreeDView.ShowModeType.SMT_FISHEYE);
         mWifiConnectView.SetVideoOfflineState ();
         InvokeRepeating("NotifyWifiChange", 1, 1);
     }

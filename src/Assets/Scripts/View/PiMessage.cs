@@ -10,7 +10,7 @@ public class PiMessage : MonoBehaviour {
 	private static extern IntPtr GetWindowsSSID();
 
 	[DllImport(dllName, EntryPoint = "OpenSelectDirectoryDialog")]
-	public static extern IntPtr OpenSelectDirectoryDialog(byte[] hello);
+	public static extern IntPtr OpenSelectDirectoryDialog(byte[] title);
 
 	[DllImport(dllName, EntryPoint = "SaveTextureToAlbum")]
 	public static extern void SaveTextureToAlbum(string path);
@@ -49,13 +49,13 @@ public class PiMessage : MonoBehaviour {
 			return TotalDiskSpace ();
 		} else if (Application.platform == RuntimePlatform.Android) {
 			AndroidJavaClass jc = new AndroidJavaClass ("android.os.Environment");
-			AndroidJavaObject path = jc.CallStatic<AndroidJavaObject> ("getExternalStorageDirectory");
-			string path2 = path.Call<string> ("getPath");
-			AndroidJavaObject statFs = new AndroidJavaObject ("android.os.StatFs", path2);
-			long t = statFs.Call<long> ("getBlockSizeLong");
-			long b = statFs.Call<long> ("getBlockCountLong");
-			jc.Dispose (); path.Dispose (); statFs.Dispose ();
-			return t * b;
+			AndroidJavaObject storageDir = jc.CallStatic<AndroidJavaObject> ("getExternalStorageDirectory");
+			string path = storageDir.Call<string> ("getPath");
+			AndroidJavaObject statFs = new AndroidJavaObject ("android.os.StatFs", path);
+			long blockSize = statFs.Call<long> ("getBlockSizeLong");
+			long blockCount = statFs.Call<long> ("getBlockCountLong");
+			jc.Dispose (); storageDir.Dispose (); statFs.Dispose ();
+			return blockSize * blockCount;
 		}
 		return long.MaxValue;
 	}
@@ -64,13 +64,13 @@ public class PiMessage : MonoBehaviour {
 			return FreeDiskSpace ();
 		} else if (Application.platform == RuntimePlatform.Android) {
 			AndroidJavaClass jc = new AndroidJavaClass ("android.os.Environment");
-			AndroidJavaObject path = jc.CallStatic<AndroidJavaObject> ("getExternalStorageDirectory");
-			string path2 = path.Call<string> ("getPath");
-			AndroidJavaObject statFs = new AndroidJavaObject ("android.os.StatFs", path2);
-			long t = statFs.Call<long> ("getBlockSizeLong");
-			long b = statFs.Call<long> ("getAvailableBlocksLong");
-			jc.Dispose (); path.Dispose (); statFs.Dispose ();
-			return t * b;
+			AndroidJavaObject storageDir = jc.CallStatic<AndroidJavaObject> ("getExternalStorageDirectory");
+			string path = storageDir.Call<string> ("getPath");
+			AndroidJavaObject statFs = new AndroidJavaObject ("android.os.StatFs", path);
+			long blockSize = statFs.Call<long> ("getBlockSizeLong");
+			long availableBlocks = statFs.Call<long> ("getAvailableBlocksLong");
+			jc.Dispose (); storageDir.Dispose (); statFs.Dispose ();
+			return blockSize * availableBlocks;
 		}
 		return long.MaxValue;
 	}

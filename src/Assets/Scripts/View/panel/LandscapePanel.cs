@@ -74,15 +74,15 @@ public class LandscapePanel : MonoBehaviour {
 			mToggleGroup.transform.GetChild (i - 1).GetComponent<Toggle> ().isOn = true;
 		}
 		UIController.GetInstance ().mThreeDView.SetGravityAndCamDirToggle (mGravityToggle, mCamDevDirToggle);
-		mBackButtonObj.SetActive (i == 8);
+		mBackButtonObj.SetActive (i == (int)ThreeDView.ShowModeType.SMT_VR);
 	}
 
 	public void OnShowModeChange(int v){
-		if (v == 0) {
+		if (v == (int)ThreeDView.ShowModeType.SMT_NONE) {
 			SetToggleOn ((int)UIController.GetInstance ().mThreeDView.mShowModeType);
 			return;
 		}
-		mBackButtonObj.SetActive (v == 8);
+		mBackButtonObj.SetActive (v == (int)ThreeDView.ShowModeType.SMT_VR);
 		UIController.GetInstance ().mThreeDView.mShowModeType = (ThreeDView.ShowModeType)v;
 		UIController.GetInstance ().mThreeDView.SetGravityAndCamDirToggle (mGravityToggle, mCamDevDirToggle);
 	}

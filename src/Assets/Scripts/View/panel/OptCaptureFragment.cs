@@ -59,7 +59,7 @@ public class OptCaptureFragment : MonoBehaviour {
 	}
 
 	public void OnStopTrackingTouch(float v){
-		int v2 = (int)v;
+		int value = (int)v;
 		Debug.Log("OnStopTrackingTouch"+v);
 
 		CCGlobal.device.setCapture_time (0);
@@ -68,13 +68,13 @@ public class OptCaptureFragment : MonoBehaviour {
 
 		switch (cmdTag) {
 		case IOTYPE.NAT_CMD_TIME_TAKE_PHOTO:
-			CCGlobal.device.setCapture_time (v2);
+			CCGlobal.device.setCapture_time (value);
 			break;
 		case IOTYPE.NAT_CMD_AUTO_TIME_TAKE_PHOTO:
-			CCGlobal.device.setCapture_auto (v2);
+			CCGlobal.device.setCapture_auto (value);
 			break;
 		case IOTYPE.NAT_CMD_NOTION_TAKE_PHOTO:
-			CCGlobal.device.setCapture_notion (v2);
+			CCGlobal.device.setCapture_notion (value);
 			break;
 		default:
 			break;
@@ -82,7 +82,7 @@ public class OptCaptureFragment : MonoBehaviour {
 
 		if (cmdTag != IOTYPE.IOTYPE_NULL && null!=this.mParent) {
 
-			mParent.handleSeekBarCallBack (cmdTag, v2);
+			mParent.handleSeekBarCallBack (cmdTag, value);
 		}
 	}
 
@@ -134,22 +134,22 @@ public class OptCaptureFragment : MonoBehaviour {
 	}
 
 	public void refreshViews(){
-		int v0=CCGlobal.device.getCapture_time();
-		int v1=CCGlobal.device.getCapture_auto();
-		int v2=CCGlobal.device.getCapture_notion();
-		if(v0>0 || mToggleTiming.isOn){
+		int captureTime=CCGlobal.device.getCapture_time();
+		int captureAuto=CCGlobal.device.getCapture_auto();
+		int captureNotion=CCGlobal.device.getCapture_notion();
+		if(captureTime>0 || mToggleTiming.isOn){
 			mToggleNormal.isOn=false;
 			mToggleTiming.isOn=true;
 			mToggleLapse.isOn=false;
 			mToggleAuto.isOn=false;
 			setTimingView();
-		}else if(v2>0 || mToggleLapse.isOn){
+		}else if(captureNotion>0 || mToggleLapse.isOn){
 			mToggleNormal.isOn=false;
 			mToggleTiming.isOn=false;
 			mToggleLapse.isOn=true;
 			mToggleAuto.isOn=false;
 			setLapseView();
-		}else if(v1>0 || mToggleAuto.isOn){
+		}else if(captureAuto>0 || mToggleAuto.isOn){
 			mToggleNormal.isOn=false;
 			mToggleTiming.isOn=false;
 			mToggleLapse.isOn=false;

@@ -83,7 +83,7 @@ public class OptRecordFragment : MonoBehaviour{
 	}
 
 	public void OnStopTrackingTouch(float v){
-		int v2 = (int)v;
+		int value = (int)v;
 		Debug.Log("OnStopTrackingTouch"+v);
 
 		CCGlobal.device.setRecord_duration (0);
@@ -91,30 +91,30 @@ public class OptRecordFragment : MonoBehaviour{
 
 		switch (cmdTag) {
 		case IOTYPE.NAT_CMD_SET_RECORDER_DURATION:
-			CCGlobal.device.setRecord_duration (v2);
+			CCGlobal.device.setRecord_duration (value);
 			break;
 		case IOTYPE.NAT_CMD_SET_RECORDER_DELAY_TIME:
-			CCGlobal.device.setRecord_delay_tm (v2);
+			CCGlobal.device.setRecord_delay_tm (value);
 			break;
 		default:
 			break;
 		}
 
 		if (cmdTag != IOTYPE.IOTYPE_NULL && null!=this.mParent) {
-			mParent.handleSeekBarCallBack (cmdTag, v2);
+			mParent.handleSeekBarCallBack (cmdTag, value);
 		}
 	}
 		
 	public void refreshViews(){
 		if (CCGlobal.device != null) {
-			int v0 = CCGlobal.device.getRecord_duration ();
-			int v1 = CCGlobal.device.getRecord_delay_tm ();
-			if (v1 > 0 || mToggleSlow.isOn) {
+			int recordDuration = CCGlobal.device.getRecord_duration ();
+			int recordDelayTm = CCGlobal.device.getRecord_delay_tm ();
+			if (recordDelayTm > 0 || mToggleSlow.isOn) {
 				mToggleNormal.isOn = false;
 				mToggleLoop.isOn = false;
 				mToggleSlow.isOn = true;
 				setDelayTmView ();
-			} else if (v0 > 0 || mToggleLoop.isOn) {
+			} else if (recordDuration > 0 || mToggleLoop.isOn) {
 				mToggleNormal.isOn = false;
 				mToggleLoop.isOn = true;
 				mToggleSlow.isOn = false;

@@ -24,7 +24,7 @@ public class PortraitPanel : MonoBehaviour {
 
 
 	public void OnShowModeChange(int v){
-		if (v == 0) {
+		if (v == (int)ThreeDView.ShowModeType.SMT_NONE) {
 			SetToggleOn ((int)UIController.GetInstance ().mThreeDView.mShowModeType);
 			return;
 		}
